@@ -1,0 +1,7 @@
+using System;
+using Lean.Touch;
+
+public class LeanFingerEventArgs : EventArgs
+{
+	public LeanFinger leanFinger { set; get; }
+}

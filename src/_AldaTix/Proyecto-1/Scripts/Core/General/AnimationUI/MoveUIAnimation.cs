@@ -1,0 +1,87 @@
+using System.Collections;
+using UnityEngine;
+
+public class MoveUIAnimation : UIAnimationBase
+{
+    public EasingFunction.Ease showFunc = EasingFunction.Ease.Linear;
+    public EasingFunction.Ease hideFunc = EasingFunction.Ease.Linear;
+    public float showTime = 1f;
+
+    // time needed to hide
+    public float hideTime = 1f;
+
+    public RectTransform panel;
+
+    // panel to block input during animation execution
+    public GameObject blockPanel;
+
+    // current executing process
+    public bool process;
+
+    // start position
+    public Vector3 start;
+
+    // end position
+    public Vector3 end;
+
+    public override void Show(System.Action onComplete)
+    {
+        StartCoroutine(Turning(true, showTime, onComplete, showFunc));
+    }
+
+    IEnumerator Turning(bool show, float time, System.Action onComplete, EasingFunction.Ease f)
+    {
+        process = true;
+
+        // active block panel
+        if (blockPanel != null)
+        {
+            blockPanel.SetActive(true);
+        }
+
+        // determinate start and end
+        Vector3 s = (show) ? end : start;
+        Vector3 e = (show) ? start : end;
+
+        if (time > 0)
+        {
+            float t = 0;
+            while (t <= 1.0f)
+            {
+                panel.localPosition = EasingTools.EaseVector(s, e, t, (show) ? showFunc : hideFunc);
+                yield return null;
+                t += Time.deltaTime / time;
+            }
+        }
+
+        panel.localPosition = e;
+
+        // deactive block panel
+        if (blockPanel != null)
+        {
+            blockPanel.SetActive(false);
+        }
+
+        process = false;
+
+        if (onComplete != null)
+        {
+            onComplete();
+        }
+    }
+
+    public override void Hide(System.Action onComplete)
+    {
+        StartCoroutine(Turning(false, hideTime, onComplete, hideFunc));
+    }
+
+    public override void Log()
+    {
+        base.Log();
+    }
+
+    void OnDisable()
+    {
+        process = false;
+    }
+}
