@@ -76,12 +76,12 @@ public class LevelUIAnimation : UIAnimationBase
         LeanTween.move(obj.gameObject, target, time).setEase(easeType);
     }
 
-	public void HideLevelUI(System.Action onComplete)
+	public void HideLevelUI(System.Action onComplete = null)
     {
         StartCoroutine(ShowHideLevelUI(false, onComplete));
     }
 
-    public void ShowLevelUI(System.Action onComplete)
+    public void ShowLevelUI(System.Action onComplete = null)
     {
         StartCoroutine(ShowHideLevelUI(true, onComplete));
     }

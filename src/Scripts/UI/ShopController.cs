@@ -168,7 +168,7 @@ public class ShopController : MonoBehaviour
                 gameObject.SetActive(false);
             });
             LeanTween.value(0, 1, 1).setOnComplete(() => {
-                ModalWindows.instance.ShowBuyingWindow(currentRewardedGoods, onNewBull: () => { }, onNewHeart: () => { });
+                ModalWindows.instance.ShowBuyingWindow(currentRewardedGoods, onButtonYes: () => { }, onButtonCancel: () => { });
             });
         }
     }

@@ -133,7 +133,7 @@ public class UI_MainMenu : MonoBehaviour
         int i = 1;
         foreach (var item in MapList.instance.road)
         {
-            LevelSaveManager.UpdateLevelState(item, i == 1 ? LevelSaveManager.LevelState.ACTIVE : LevelSaveManager.LevelState.AVAILABLE);
+            LevelSaveManager.UpdateLevelState(item, i == 1 ? LevelSaveManager.LevelState.AVAILABLE : LevelSaveManager.LevelState.AVAILABLE);
             i++;
         }
 

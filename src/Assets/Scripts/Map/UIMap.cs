@@ -218,7 +218,7 @@ public class UIMap : MonoBehaviour
             levelButtonScript.Setup(trueIndex, rootIndex, !IsRasterizeMapButton(trueIndex, 0));
             int levelDataIndex = LevelSaveManager.GetLevelDataIndex(levelButtonScript.TrueIndex, rootIndex);
             LevelSaveManager.LevelData data = levelDataIndex == -1 ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
-            levelButtonScript.TurnButton(data.state != LevelSaveManager.LevelState.LOCKED, true);
+            levelButtonScript.TurnButton(data.state != LevelSaveManager.LevelState.CLOSED, true);
             levelButtonScript.transform.Find("text").GetComponent<Text>().text = trueIndex.ToString();
         }
     }
@@ -264,7 +264,7 @@ public class UIMap : MonoBehaviour
                 MapList.instance.FillBranchInfo(currBtn.GetMapInfo(), mapInfoRootIndex);
                 int levelDataIndex = LevelSaveManager.GetLevelDataIndex(trueIndex, rootIndex);
                 LevelSaveManager.LevelData data = (levelDataIndex == -1) ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
-                currBtn.TurnButton(data.state != LevelSaveManager.LevelState.LOCKED, true);
+                currBtn.TurnButton(data.state != LevelSaveManager.LevelState.CLOSED, true);
                 currBtn.transform.Find("text").GetComponent<Text>().text = rootIndex.ToString() + "." + (i + 1).ToString();
                 mapInfoRootIndex++;
             }
@@ -303,7 +303,7 @@ public class UIMap : MonoBehaviour
             levelButtonScript.Setup(buttonIndex, 0, IsRasterizeMapButton(buttonIndex, 0));
             int levelDataIndex = LevelSaveManager.GetLevelDataIndex(levelButtonScript.TrueIndex, 0);
             LevelSaveManager.LevelData data = (levelDataIndex == -1) ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
-            levelButtonScript.TurnButton(data.state != LevelSaveManager.LevelState.LOCKED, true);
+            levelButtonScript.TurnButton(data.state != LevelSaveManager.LevelState.CLOSED, true);
             mapButtonList.Add(levelButtonScript);
             newLevelButton.GetComponent<Button>().onClick.AddListener(() => PressedMapButton(levelButtonScript));
             newLevelButton.transform.Find("text").GetComponent<Text>().text = roundIndex.ToString();
@@ -361,7 +361,7 @@ public class UIMap : MonoBehaviour
                 levelButtonScript.Setup(branchIndex, mainRoadID, !buttons[j]._empty);
                 int levelDataIndex = LevelSaveManager.GetLevelDataIndex(levelButtonScript.TrueIndex, mainRoadID);
                 LevelSaveManager.LevelData data = (levelDataIndex == -1) ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
-                levelButtonScript.TurnButton(data.state != LevelSaveManager.LevelState.LOCKED, true);
+                levelButtonScript.TurnButton(data.state != LevelSaveManager.LevelState.CLOSED, true);
                 mapButtonList.Add(levelButtonScript);
                 newLevelButton.GetComponent<Button>().onClick.AddListener(() => PressedMapButton(levelButtonScript));
                 newLevelButton.transform.Find("text").GetComponent<Text>().text = mainRoadID.ToString() + "." + currButtonIndex.ToString();
@@ -469,7 +469,7 @@ public class UIMap : MonoBehaviour
         foreach (var button in buttonsArray)
         {
             LevelSaveManager.LevelData data = LevelSaveManager.GetLevelData(button.TrueIndex, button.RootIndex);
-            if (i == 0 && data.state == LevelSaveManager.LevelState.LOCKED)
+            if (i == 0 && data.state == LevelSaveManager.LevelState.CLOSED)
             {
                 button.TurnButton(true);
                 LevelSaveManager.UpdateLevelState(button.GetMapInfo(), LevelSaveManager.LevelState.AVAILABLE);
@@ -520,7 +520,7 @@ public class UIMap : MonoBehaviour
             nextLevel = GetMapButtonByID(new MapInfo() { rootIndex = currentLevel.RootIndex, trueIndex = currentLevel.TrueIndex + 1, roadType = currentLevel.RoadType });
             if (nextLevel != null)
             {
-                if (LevelSaveManager.GetLevelData(nextLevel.TrueIndex, nextLevel.RootIndex).state == LevelSaveManager.LevelState.LOCKED)
+                if (LevelSaveManager.GetLevelData(nextLevel.TrueIndex, nextLevel.RootIndex).state == LevelSaveManager.LevelState.CLOSED)
                 {
                     nextLevel.TurnButton(true);
                     LevelSaveManager.UpdateLevelState(nextLevel.GetMapInfo(), LevelSaveManager.LevelState.AVAILABLE);
@@ -581,7 +581,7 @@ public class UIMap : MonoBehaviour
         Debug.Log("Pressed MapButton " + mb.GetMapInfo().trueIndex);
         LevelSaveManager.LevelData buttonData = LevelSaveManager.GetLevelData(mb.TrueIndex, mb.RootIndex);
         LevelSaveManager.LevelData currentData = LevelSaveManager.GetLevelData(currentLevel.TrueIndex, currentLevel.RootIndex);
-        if (buttonData.state == LevelSaveManager.LevelState.LOCKED)
+        if (buttonData.state == LevelSaveManager.LevelState.CLOSED)
         {
             return;
         }
@@ -779,7 +779,7 @@ public class UIMap : MonoBehaviour
         int levelDataIndex = LevelSaveManager.GetLevelDataIndex(trueIndex, rootIndex);
         LevelSaveManager.LevelData state = levelDataIndex == -1 ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
 
-        if (state.state == LevelSaveManager.LevelState.LOCKED)
+        if (state.state == LevelSaveManager.LevelState.CLOSED)
         {
             levelDataIndex = LevelSaveManager.GetLevelDataIndex(trueIndex - 1, rootIndex);
             state = levelDataIndex == -1 ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
@@ -828,7 +828,7 @@ public class UIMap : MonoBehaviour
         {
             int levelDataIndex = LevelSaveManager.GetLevelDataIndex(i + 1, branchIndex);
             LevelSaveManager.LevelData data = (levelDataIndex == -1) ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
-            if (data.state == LevelSaveManager.LevelState.LOCKED || data.state == LevelSaveManager.LevelState.AVAILABLE)
+            if (data.state == LevelSaveManager.LevelState.CLOSED || data.state == LevelSaveManager.LevelState.AVAILABLE)
             {
                 return true;
             }

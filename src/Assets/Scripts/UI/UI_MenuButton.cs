@@ -43,7 +43,7 @@ public class UI_MenuButton : MonoBehaviour
 				if (info.trueIndex < 3 && info.rootIndex == 0 && nextInfo.sceneName != string.Empty && nextInfo.trueIndex < 4 && nextInfo.rootIndex == 0)
 				{
 
-					if (LevelSaveManager.LevelState.LOCKED == nextSaveData.state)
+					if (LevelSaveManager.LevelState.CLOSED == nextSaveData.state)
 						LevelSaveManager.UpdateLevelState(nextInfo, LevelSaveManager.LevelState.AVAILABLE);
 
 					StageManager.GetInstance().SetCurrentLevel(nextInfo, StageManager.GetInstance().GetCurrentMode());

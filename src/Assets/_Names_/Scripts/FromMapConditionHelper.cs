@@ -28,7 +28,7 @@ public class FromMapConditionHelper : MonoBehaviour
     {
         var runFrom = StageManager.GetInstance().currentRunFrom;
 
-        if (runFrom == StageManager.RunFrom.start || runFrom == StageManager.RunFrom.restart || runFrom == StageManager.RunFrom.prevLevel)
+        if (runFrom == StageManager.RunFrom.map || runFrom == StageManager.RunFrom.restart || runFrom == StageManager.RunFrom.prevLevel)
         {
             return true;
         }

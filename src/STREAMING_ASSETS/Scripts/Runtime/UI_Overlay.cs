@@ -41,7 +41,7 @@ public class UI_Overlay : MonoBehaviour
         changedWhenShowed = false;
     }
 
-    public void ShowOverlay(float time, float delay, bool checkLayer)
+    public void ShowOverlay(float time, float delay = 0, bool checkLayer = false)
     {
         if (process)
             return;

@@ -93,7 +93,7 @@ public class RoomManager : MonoBehaviour
 
     public Action<RoomUI> onChangeCurrentRoom;
 
-    public void SetCurrentRoomUI(RoomUI room, UIAnimationBase animation, bool addToHistory = true)
+    public void SetCurrentRoomUI(RoomUI room, UIAnimationBase animation = null, bool addToHistory = true)
     {
         if (_currentRoomUI != null)
             _lastRoomUI = _currentRoomUI.roomUI;
@@ -366,7 +366,7 @@ public class RoomManager : MonoBehaviour
         });
     }
 
-    public void CloseRoom(RoomUI room, Action onHideComplete, Action onShowComplete)
+    public void CloseRoom(RoomUI room, Action onHideComplete, Action onShowComplete = null)
     {
         RoomUIAnimation previsiousUI = GetPrevisiousRoomUI();
         PlayTransitionAnimaton(CurrentRoom, previsiousUI, () =>

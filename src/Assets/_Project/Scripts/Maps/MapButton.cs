@@ -12,7 +12,7 @@ public class MapButton : MonoBehaviour {
     private int _trueIndex = 0; //level number in this road
 
     [SerializeField, HideInInspector]
-    private MapList.MapRoadType _roadType = MapList.MapRoadType.MAIN_ROAD; // 0 - main, 1 - branch
+    private MapList.MapRoadType _roadType = MapList.MapRoadType.MAIN; // 0 - main, 1 - branch
 
     [SerializeField]
     private MapSprites mapSprites;
@@ -38,7 +38,7 @@ public class MapButton : MonoBehaviour {
     public void Setup(int index, int rootIndex, bool empty) {
         _rootIndex = rootIndex;
         _trueIndex = index;
-        _roadType = rootIndex == 0 ? MapList.MapRoadType.MAIN_ROAD : MapList.MapRoadType.BRANCH;
+        _roadType = rootIndex == 0 ? MapList.MapRoadType.MAIN : MapList.MapRoadType.BRANCH;
         _empty = empty;
 
         MapInfo currentMapInfo = MapList.instance.GetMapInfoByIndex(index, rootIndex);
@@ -96,7 +96,7 @@ public class MapButton : MonoBehaviour {
         get { return _trueIndex; }
     }
 
-    public void TurnButton(bool turn, bool immediately) {
+    public void TurnButton(bool turn, bool immediately = false) {
 
         if (_empty)
             return;

@@ -55,7 +55,7 @@ public class UI_GameButtons : MonoBehaviour {
 			btnHelp.SetActive(false);
 		}
 
-		if (mode == StageManager.GameMode.NORMAL)
+		if (mode == StageManager.GameMode.DEFAULT)
 		{
 			MapInfo mapInfo = StageManager.GetInstance().GetCurrentMapInfo();
 			if (mapInfo.trueIndex == 0 && mapInfo.rootIndex == 0)

@@ -181,7 +181,7 @@ public class ShopUIAnimation : UIAnimationBase
         process = false;
     }
 
-    public void ShowUIShop(State state, System.Action onComplete)
+    public void ShowUIShop(State state, System.Action onComplete = null)
     {
         if (process)
             return;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class UIAnimationBase : MonoBehaviour
 {
-    public virtual void Show(System.Action onComplete)
+    public virtual void Show(System.Action onComplete = null)
     {
 
     }

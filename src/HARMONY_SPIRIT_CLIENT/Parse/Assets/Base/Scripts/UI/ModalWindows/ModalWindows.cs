@@ -72,14 +72,14 @@ public class ModalWindows : MonoBehaviour
             window.obj.SetActive(false);
     }
 
-    public void ShowRouletteWindow(int coins, int hearts, System.Action onButtonYes, System.Action onButtonCancel)
+    public void ShowRouletteWindow(int coins, int hearts, System.Action onButtonYes = null, System.Action onButtonCancel = null)
     {
         var win = GetWindowByType(WindowType.rouletteWindow).GetComponent<RouletteWindow>();
         win.Init(coins, hearts);
         StartCoroutine(Showing(WindowType.rouletteWindow, onButtonYes, onButtonCancel, false));
     }
 
-    public void ShowBuyingWindow(Goods goods, System.Action onButtonYes, System.Action onButtonCancel, Sprite sprite = null)
+    public void ShowBuyingWindow(Goods goods, System.Action onButtonYes = null, System.Action onButtonCancel = null, Sprite sprite = null)
     {
         var win = GetWindowByType(WindowType.buyingWindow).GetComponent<BuyingWindow>();
         win.Init(goods, sprite);
@@ -100,7 +100,7 @@ public class ModalWindows : MonoBehaviour
         ShowWindow(WindowType.commonWindow, null, null, true);
     }
 
-    public void ShowWindow(WindowType type, System.Action onButtonYes, System.Action onButtonCancel, bool selfClosed = true)
+    public void ShowWindow(WindowType type, System.Action onButtonYes, System.Action onButtonCancel = null, bool selfClosed = true)
     {
         StartCoroutine(Showing(type, onButtonYes, onButtonCancel, selfClosed));
     }

@@ -1,0 +1,5 @@
+// A collider part that takes a cannonball hit for its item (ItemBullet)
+public interface IBulletHit
+{
+    void OnHit(ItemBullet bullet);
+}

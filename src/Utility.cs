@@ -1,0 +1,4 @@
+// Aliased as U in overlayLevel and ItemTiledDoor; none of its members is used.
+public static class Utility
+{
+}
