@@ -50,6 +50,7 @@ namespace Spine
 
         readonly SkeletonData data;
         readonly ExposedList<TrackEntry> tracks = new ExposedList<TrackEntry>();
+        readonly List<TrackEntry> mixing = new List<TrackEntry>(), mixedOut = new List<TrackEntry>();
         readonly List<(EventKind kind, TrackEntry entry, Spine.Event e)> queue = new List<(EventKind, TrackEntry, Spine.Event)>();
         bool draining;
 
@@ -61,6 +62,10 @@ namespace Spine
         public void Update(float delta)
         {
             delta *= TimeScale;
+            foreach (TrackEntry from in mixedOut) Enqueue(EventKind.End, from);
+            mixedOut.Clear();
+            mixedOut.AddRange(mixing);
+            mixing.Clear();
             for (int i = 0; i < tracks.Count; i++)
             {
                 TrackEntry current = tracks.Items[i];
@@ -227,7 +232,8 @@ namespace Spine
             {
                 from.next = null;
                 if (interrupt) Enqueue(EventKind.Interrupt, from);
-                Enqueue(EventKind.End, from);
+                // As Spine: a replaced entry ends once its (here zero-length) mix is done, on the second Update after.
+                mixing.Add(from);
             }
             Enqueue(EventKind.Start, entry);
         }

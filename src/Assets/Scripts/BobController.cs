@@ -973,6 +973,8 @@ public class BobController : BaseItem, IFixEditor
         if (IsLevelOnPause)
             return;
 
+        OnOnFingerDownListener(finger);
+
         if (isDisableBob)
             return;
 
@@ -1024,8 +1026,6 @@ public class BobController : BaseItem, IFixEditor
         if (finger == swipingFinger)
         {
             swipingFinger = null;
-
-            OnOnFingerDownListener(finger);
 
             if (!finger.IsOverGui && GetOverlap(finger, touchCollider, LayerMask))
             {

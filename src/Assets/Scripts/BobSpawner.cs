@@ -46,9 +46,9 @@ public class BobSpawner : MonoBehaviour
         bob = Instantiate(Resources.Load("Prefabs/Characters/Bob") as GameObject, transform.position, Quaternion.identity);
         bob.name = "Bob";
         bob.transform.SetParent(transform.parent);
+        bob.GetComponent<BobController>().isFlipped = isFlipX;
         bob.GetComponent<BaseItem>().StartItem();
         BobController b = bob.GetComponent<BobController>();
         b.ChangeBobSkin(skin.ToString());
-        b.isFlipped = isFlipX;
     }
 }

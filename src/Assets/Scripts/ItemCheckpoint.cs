@@ -44,6 +44,7 @@ public class ItemCheckpoint : BaseItem
         {
             activated = true;
             BobController.instance.SetCheckpoint(this);
+            LevelCheckpointService.Instance.SetCheckpoint(this);
         }
     }
 

@@ -6,6 +6,7 @@ public class UIMapButtons : MonoBehaviour
     public void OpenDressingRoom()
     {
         LoadingManager.Instance.LoadRoom(RoomManager.Rooms.dressingRoom);
+        LoadingManager.Instance.OnCurtainsOpened += OnDressingRoomOpen;
     }
 
     private void OnDressingRoomOpen()

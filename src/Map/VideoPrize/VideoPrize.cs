@@ -104,6 +104,7 @@ public class VideoPrize : MonoBehaviour
         image.rectTransform.localScale = Vector3.one;
         VideoAdSimulator.Instance.OnVideoEnd -= OnVideoEnd;
         Debug.Log("VideoPrize OnVideoEnd state:" + state);
+        if (state != VideoAdSimulator.State.completed) { UpdateByState(); return; }
         MapVideoPrizePanel panelMC = (Instantiate(Resources.Load("UI/MapVideoPrizePanel/MapVideoPrizePanel")) as GameObject).GetComponent<MapVideoPrizePanel>();
         panelMC.Setup(coins, image, 0.5f);
         panelMC.OnClosePanel += OnClosePanel;

@@ -119,6 +119,7 @@ public class ShopController : MonoBehaviour
                 }
 				break;
 			case GoodsType.INNAP:
+				GameModel.GetInstance().inApp.OnPurchaseSuccess -= OnPurchaseSuccess;
 				GameModel.GetInstance().inApp.OnPurchaseSuccess += OnPurchaseSuccess;
 				GameModel.GetInstance().inApp.PurchaseProduct(goods.id);
                 break;

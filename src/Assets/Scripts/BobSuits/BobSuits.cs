@@ -7,5 +7,6 @@ public enum BobSuits
     pirate,
     cowboy,
     knight,
-    viking
+    viking,
+    ninja
 }

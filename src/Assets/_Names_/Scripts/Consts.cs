@@ -94,7 +94,7 @@ public class Consts : MonoBehaviour
         {
             if (heartsTimer == null)
             {
-                TimeManager.SaveHeartTimer((float)TimeManager.Now() - heartRestoreTimer);
+                TimeManager.SaveHeartTimer(TimeManager.Now() - heartRestoreTimer);
                 heartsTimer = StartCoroutine(HeartTimer());
             }
         }
@@ -107,7 +107,7 @@ public class Consts : MonoBehaviour
 
                 heartRestoreTimer = 0;
 
-                TimeManager.SaveHeartTimer((float)TimeManager.Now());
+                TimeManager.SaveHeartTimer(TimeManager.Now());
 
                 if (OnHeartTimerUpdate != null)
                 {
@@ -148,7 +148,7 @@ public class Consts : MonoBehaviour
                 if (!PlayerWallet.AreHeartsFull())
                 {
                     PlayerWallet.AddHearts(1);
-                    TimeManager.SaveHeartTimer((float)TimeManager.Now());
+                    TimeManager.SaveHeartTimer(TimeManager.Now());
                 }
 
                 if (OnHeartTimerUpdate != null)
@@ -184,6 +184,7 @@ public class Consts : MonoBehaviour
 
             delta = Mathf.Clamp(delta, 0, Int32.MaxValue);
             missedHearts = Mathf.Clamp(missedHearts, 0, delta);
+            heartRestoreTimer = (float)(missedTime - missedHearts * consts.restoreHeartTime);
 
             if (missedHearts > 0)
             {

@@ -52,6 +52,7 @@ public class PlaySoundScript : BaseItem
 
     protected IEnumerator UpdateTimerThread(string soundName)
     {
+        timerTime = 0f;
         while (timerTime < pauseDuration)
         {
             if (!gamePaused)

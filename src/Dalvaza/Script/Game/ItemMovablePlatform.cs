@@ -146,7 +146,7 @@ public class ItemMovablePlatform : BaseItem
     NextPoint = CurrentWayPoints[0];
     CheckPoint();
     int SlowMotion = 10;
-    Rigidbody2D rb = transform.Find("physics").GetComponent<Rigidbody2D>();
+    Rigidbody2D rb = transform.Find("physics").GetComponentInParent<Rigidbody2D>();
     while (true)
     {
       if (Level.Instance.IsPauseLevel)
@@ -156,7 +156,7 @@ public class ItemMovablePlatform : BaseItem
       }
       else
       {
-        transform.Find("physics").GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        transform.Find("physics").GetComponentInParent<Rigidbody2D>().velocity = Vector2.zero;
         Vector2 getVector = Vector2.zero;
         Vector3 Target = NextPoint.point;
 
@@ -212,8 +212,8 @@ public class ItemMovablePlatform : BaseItem
         }
       }
     }
-    transform.Find("physics").GetComponent<Rigidbody2D>().velocity = Vector2.zero;
-    ChangeSpeed = transform.Find("physics").GetComponent<Rigidbody2D>().velocity;
+    transform.Find("physics").GetComponentInParent<Rigidbody2D>().velocity = Vector2.zero;
+    ChangeSpeed = transform.Find("physics").GetComponentInParent<Rigidbody2D>().velocity;
     NextPoint = null;
     CurrentWayPoints.Clear();
     CheckTheEndMoving();
@@ -227,7 +227,7 @@ public class ItemMovablePlatform : BaseItem
   public virtual void Stop()
   {
     StopAllCoroutines();
-    transform.Find("physics").GetComponent<Rigidbody2D>().velocity = (Vector2)Vector3.zero;
+    transform.Find("physics").GetComponentInParent<Rigidbody2D>().velocity = (Vector2)Vector3.zero;
   }
 
   protected List<T> Reverse<T>(List<T> list)

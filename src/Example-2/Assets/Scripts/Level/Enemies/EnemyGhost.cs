@@ -79,7 +79,7 @@ public class EnemyGhost : BaseEnemy
 	{
 		yield return new WaitForSeconds(DelayMoving);
 
-		while (transform.position.x != targetPoint.x && transform.position.y != targetPoint.y)
+		while (transform.position.x != targetPoint.x || transform.position.y != targetPoint.y)
 		{
 			transform.position = Vector3.MoveTowards(transform.position, targetPoint, Time.deltaTime * GhostSpeed);
 

@@ -101,7 +101,7 @@ public class EnemyRocket : BaseEnemy
     {
         speed += accelerate * Time.deltaTime;
         speed = Mathf.Clamp(speed, 0, maxSpeed);
-        rigid.angularVelocity = maxSpeed * speedModificator * side;
+        rigid.angularVelocity = speed * speedModificator * side;
         UpdateForwardMovingRaycast();
     }
 
