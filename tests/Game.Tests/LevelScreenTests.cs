@@ -32,7 +32,7 @@ public class LevelScreenTests : Scene
         return c;
     }
 
-    static Level Level(MapInfo info, StageManager.GameMode mode = StageManager.GameMode.DEFAULT)
+    static Level Play(MapInfo info, StageManager.GameMode mode = StageManager.GameMode.DEFAULT)
     {
         SceneManager.LoadScene(info.sceneName);
         StageManager.GetInstance().SetCurrentLevel(info, mode);
@@ -45,7 +45,7 @@ public class LevelScreenTests : Scene
     [Fact]
     public void The_level_routes_its_ends_to_their_screens()
     {
-        var level = Level(Level5);
+        var level = Play(Level5);
         var ui = Ui<UI_Level>("UILevel", null, ("LevelComplete", null), ("LevelGameOver", null));
         Frames(2);
         level.onBobStartsDie();
@@ -65,9 +65,9 @@ public class LevelScreenTests : Scene
         bobData.SetAnimation("bob_cry_for_game_over", 1f, ("curtains_closed_loading", 0.8f));
         var over = (UI_LevelGameOver)Ui(typeof(UI_LevelGameOver), go, new (string, object)[0], 0);
         over.bob.gameObject.AddComponent<SkeletonGraphic>();
-        Ui(typeof(RestartPlay), go, new (string, object)[] { ("bob", Add<SkeletonGraphic>(Make("CryingBob", go.transform), ("skeletonDataAsset", bobData))) }, 0);
-        Ui(typeof(ContinuePlay), go, new (string, object)[0], 0);
-        foreach (var t in new[] { "messagePanel" }) { Get<RectTransform>(go.GetComponent<RestartPlay>(), t).gameObject.AddComponent<CanvasGroup>(); Get<RectTransform>(go.GetComponent<ContinuePlay>(), t).gameObject.AddComponent<CanvasGroup>(); }
+        var restart = Ui(typeof(RestartPlay), go, new (string, object)[] { ("bob", Add<SkeletonGraphic>(Make("CryingBob", go.transform), ("skeletonDataAsset", bobData))) }, 0);
+        var cont = Ui(typeof(ContinuePlay), go, new (string, object)[0], 0);
+        foreach (var c in new[] { restart, cont }) Get<RectTransform>(c, "messagePanel").gameObject.AddComponent<CanvasGroup>();
         SceneManager.sceneLoaded += (s, m) => loads++;
         loads = 0;
         return over;
@@ -76,7 +76,7 @@ public class LevelScreenTests : Scene
     [Fact]
     public void A_failed_level_takes_a_heart_and_reloads()
     {
-        var level = Level(Level5);
+        var level = Play(Level5);
         var ui = Ui<UI_Level>("UILevel", null, ("LevelComplete", null), ("LevelGameOver", GameOver(null).transform));
         Frames(2);
         int hearts = PlayerWallet.Wallet.hearts;
@@ -93,7 +93,7 @@ public class LevelScreenTests : Scene
     public void With_infinite_hearts_a_failed_level_reloads_at_once_and_keeps_the_hearts()
     {
         GoodsManager.PurchaseGoods(new Goods { id = "hearts_endless", consumable = false });
-        var level = Level(Level5);
+        var level = Play(Level5);
         Ui<UI_Level>("UILevel", null, ("LevelComplete", null), ("LevelGameOver", GameOver(null).transform));
         Frames(2);
         int hearts = PlayerWallet.Wallet.hearts;
@@ -109,9 +109,12 @@ public class LevelScreenTests : Scene
         var go = Make("LevelComplete", parent);
         go.SetActive(false);
         var coinData = ScriptableObject.CreateInstance<SkeletonDataAsset>();
-        for (int i = 1; i <= 3; i++) coinData.SetAnimation("animation_money" + i + "_no_chest", 1f, ("start_animation_chest", 0.5f));
+        for (int i = 1; i <= 3; i++)
+            foreach (var end in new[] { "_no_chest", "_for_chest" }) coinData.SetAnimation("animation_money" + i + end, 2f, ("start_animation_chest", 1.5f));
         var starData = ScriptableObject.CreateInstance<SkeletonDataAsset>();
         starData.SetAnimation("<star>", 1f, ("move_all", 0.3f), ("+money", 0.6f));
+        var chest = Add<SkeletonGraphic>(Make("chest", go.transform), ("skeletonDataAsset", starData), ("startingAnimation", "<star>"));
+        chest.gameObject.SetActive(false);
         var coins = Enumerable.Range(1, 3).Select(i => Add<SkeletonGraphic>(Make("coin" + i, go.transform), ("skeletonDataAsset", coinData))).ToArray();
         var star = Add<SkeletonGraphic>(Make("star", go.transform), ("skeletonDataAsset", starData), ("startingAnimation", "<star>"));
         star.gameObject.SetActive(false);
@@ -126,17 +129,17 @@ public class LevelScreenTests : Scene
             return (n, (object)b);
         });
         var c = (UI_LevelComplete)Ui(typeof(UI_LevelComplete), go, buttons.Concat(new (string, object)[] {
-            ("coins", coins), ("star", star.gameObject), ("coinsReceiver", receiver), ("starsPlate", null), ("flyingCoins", null), ("skins", new Sprite[4]),
+            ("coins", coins), ("star", star.gameObject), ("chest", chest.gameObject), ("coinsReceiver", receiver), ("starsPlate", null), ("flyingCoins", null), ("skins", new Sprite[4]),
             ("panel", Make("panel", go.transform, typeof(RectTransform), typeof(Image), typeof(CanvasGroup))),
             ("rewardPanel", Make("rewardPanel", go.transform, typeof(RectTransform), typeof(CanvasGroup))) }).ToArray(), 0);
-        foreach (var f in new[] { "chest", "bob", "lightAnim" }) Get<GameObject>(c, f).AddComponent<SkeletonGraphic>();
+        foreach (var f in new[] { "bob", "lightAnim" }) Get<GameObject>(c, f).AddComponent<SkeletonGraphic>();
         return c;
     }
 
     static int closed, walletBefore;
-    static UI_LevelComplete Completed(MapInfo info, StageManager.GameMode mode = StageManager.GameMode.DEFAULT, int coinsFound = 1)
+    static UI_LevelComplete Completed(MapInfo info, StageManager.GameMode mode = StageManager.GameMode.DEFAULT, int coinsFound = 1, bool chest = false)
     {
-        var level = Level(info, mode);
+        var level = Play(info, mode);
         var ui = Ui<UI_Level>("UILevel", null, ("LevelComplete", Complete(null).transform), ("LevelGameOver", null));
         if (mode == StageManager.GameMode.TIME) Ui<UI_TimePanel>("time", ui.transform);
         Frames(2);
@@ -145,25 +148,27 @@ public class LevelScreenTests : Scene
         var complete = ui.LevelComplete.GetComponent<UI_LevelComplete>();
         complete.OnClosePanel += () => closed++;
         for (int i = 0; i < coinsFound; i++) StageManager.GetInstance().FindCoins(1, ItemCoin.CoinColor.blue);
+        if (chest) StageManager.GetInstance().CollectChest();
         if (mode == StageManager.GameMode.TIME) level.CompleteLevelTime(); else level.CompleteLevel();
         Seconds(4);
         return complete;
     }
 
     [Theory]
-    [InlineData(false, false, 15)]
-    [InlineData(true, false, 30)]
-    [InlineData(true, true, 0)]
-    public void A_completed_level_counts_the_found_coin_and_flies_the_simple_or_video_doubled_reward_into_the_wallet(bool video, bool videoFails, int reward)
+    [InlineData(false, false, false, 15)]
+    [InlineData(true, true, false, 130)]
+    [InlineData(false, true, true, 0)]
+    public void A_completed_level_counts_the_found_coin_and_chest_and_flies_the_simple_or_video_doubled_reward_into_the_wallet(bool chest, bool video, bool videoFails, int reward)
     {
         IronSource.RewardedVideoShowFails = videoFails;
-        var complete = Completed(Level5);
-        Assert.Equal(UI_LevelComplete.PanelType.Coin, complete.type);
-        Assert.Equal("15", complete.rewardCountText.text);
+        var complete = Completed(new MapInfo { trueIndex = 5, sceneName = "Level5", hasCoins = true, hasChest = chest }, chest: chest);
+        Assert.Equal(chest ? UI_LevelComplete.PanelType.CoinChest : UI_LevelComplete.PanelType.Coin, complete.type);
+        Assert.Equal(chest ? "65" : "15", complete.rewardCountText.text);
         if (video) complete.VideoRewardButton(); else complete.SimpleRewardButton();
         Seconds(6);
         Assert.Equal(walletBefore + reward, PlayerWallet.Wallet.coins);
         Assert.Equal(reward > 0 ? 1 : 0, closed);
+        Assert.Equal(!video, IronSource.Calls.Contains("showInterstitial"));
     }
 
     [Fact]
@@ -198,7 +203,7 @@ public class LevelScreenTests : Scene
     public void Leaving_an_unfinished_level_goes_to_the_main_menu_until_the_first_level_is_passed(bool firstPassed, string next)
     {
         if (firstPassed) LevelSaveManager.UpdateLevelState(MapList.instance.GetMapInfoByIndex(1, 0), LevelSaveManager.LevelState.PASSED);
-        Level(Level5);
+        Play(Level5);
         Frames(2);
         Add<UI_MenuButton>(Make("menu")).CloseAndLoad();
         Seconds(3);
@@ -208,7 +213,7 @@ public class LevelScreenTests : Scene
     // The level's UI as the scene holds it: the HUD (buttons, counters, time panel), the times-up room and the pause room with its overlay.
     static UI_Level Hud(MapInfo info, StageManager.GameMode mode = StageManager.GameMode.DEFAULT)
     {
-        Level(info, mode);
+        Play(info, mode);
         var root = Make("UILevel");
         root.SetActive(false);
         var time = Ui<UI_TimePanel>("timePanel", root.transform);
@@ -242,7 +247,7 @@ public class LevelScreenTests : Scene
         StageManager.GetInstance().CollectChest();
         Assert.Equal("money_animation_1", hud.coins.AnimationState.GetCurrent(0).Animation.Name);
         Assert.Equal(1, hud.chest.timeScale);
-        global::Level.Instance.FailLevel();
+        Level.Instance.FailLevel();
         Seconds(0.6f);
         Assert.Equal(5, ui.transform.Find("pauseButton").position.y);
     }
@@ -251,7 +256,7 @@ public class LevelScreenTests : Scene
     public void The_time_mode_countdown_holds_while_paused_and_stops_when_Bob_dies()
     {
         var ui = Hud(Level5, StageManager.GameMode.TIME);
-        var level = global::Level.Instance;
+        var level = Level.Instance;
         Frames(2);
         Assert.True(ui.GetComponent<UI_GameButtons>().timePanel.activeSelf);
         Seconds(1);
@@ -277,12 +282,12 @@ public class LevelScreenTests : Scene
         var ui = Hud(Level5, StageManager.GameMode.TIME);
         Seconds(4);
         Assert.Equal(RoomManager.RoomUI.levelTimeFailed, Room);
-        Assert.True(global::Level.Instance.IsPauseLevel);
+        Assert.True(Level.Instance.IsPauseLevel);
         var up = ui.timesUpPanel.GetComponent<UI_TimesUpPanel>();
         Assert.Equal("+0:10", Get<Text>(up, "addTimeText").text);
         up.ButtonVideo();
         Seconds(3);
-        Assert.Equal(videoFails, global::Level.Instance.IsPauseLevel);
+        Assert.Equal(videoFails, Level.Instance.IsPauseLevel);
         Assert.Equal(offline ? RoomManager.RoomUI.modalWindow : videoFails ? RoomManager.RoomUI.levelTimeFailed : RoomManager.RoomUI.levelGame, Room);
         Assert.Equal(!videoFails, StageManager.GetInstance().currentRunFrom == StageManager.RunFrom.addTime);
         if (!videoFails) Assert.InRange(UI_TimePanel.Instance.GetTimer(), 8f, 10f);
@@ -301,13 +306,13 @@ public class LevelScreenTests : Scene
         Frames(2);
         btn.PauseLevel();
         Seconds(2);
-        Assert.True(global::Level.Instance.IsPauseLevel);
+        Assert.True(Level.Instance.IsPauseLevel);
         Assert.Equal(0, bob.bob_animation.timeScale);
         Assert.Equal(RoomManager.RoomUI.levelPause, Room);
         btn.ResumeLevel();
         Seconds(3);
         Assert.Equal(1, bob.bob_animation.timeScale);
-        Assert.False(global::Level.Instance.IsPauseLevel);
+        Assert.False(Level.Instance.IsPauseLevel);
         Assert.Equal(RoomManager.RoomUI.levelGame, Room);
     }
 
@@ -321,12 +326,12 @@ public class LevelScreenTests : Scene
         menu.SoundButton();
         menu.MusicButton();
         Assert.Equal((false, false, false, false), (Options.data.sound, Options.data.music, menu.soundButton.isOn, menu.musicButton.isOn));
-        global::Level.Instance.PauseLevel();
+        Level.Instance.PauseLevel();
         ui.UI_Buttons.SetActive(false);
         var overlay = ui.GetComponentInChildren<overlayLevel>();
         overlay.HideOverlay();
         Seconds(2);
-        Assert.False(global::Level.Instance.IsPauseLevel);
+        Assert.False(Level.Instance.IsPauseLevel);
         Assert.True(ui.UI_Buttons.activeSelf);
         overlay.gameObject.SetActive(true);
         overlay.ToMainMenu();
@@ -354,7 +359,7 @@ public class LevelScreenTests : Scene
         Assert.True(Vector3.Distance(start, bob.transform.position) < 0.01f);
         Seconds(2);
         Assert.Equal(RoomManager.RoomUI.levelGame, Room);
-        Assert.False(global::Level.Instance.IsPauseLevel || bob.isBlocked);
+        Assert.False(Level.Instance.IsPauseLevel || bob.isBlocked);
         Assert.Equal(StageManager.RunFrom.revive, StageManager.GetInstance().currentRunFrom);
         Assert.Equal(0, loads);
     }
@@ -365,7 +370,7 @@ public class LevelScreenTests : Scene
     public void The_firefly_hint_pauses_the_level_and_after_a_completed_video_unlocks_the_first_hidden_coin(bool videoFails)
     {
         IronSource.RewardedVideoShowFails = videoFails;
-        var level = Level(Level5);
+        var level = Play(Level5);
         var coin = LevelKit.Coin(new Vector3(1, 1, 0), ItemCoin.CoinColor.pink).GetComponent<ItemCoin>();
         coin.locked = true;
         LevelKit.List(coin.gameObject);
@@ -385,7 +390,7 @@ public class LevelScreenTests : Scene
     [Fact]
     public void The_ability_button_shows_Bobs_ability_and_uses_it_and_the_flip_button_turns_him()
     {
-        Level(Level5);
+        Play(Level5);
         var bob = LevelKit.Bob(Vector3.zero);
         var go = Make("ability", null, typeof(RectTransform), typeof(Image));
         Make("graphics", go.transform, typeof(RectTransform), typeof(SkeletonGraphic));

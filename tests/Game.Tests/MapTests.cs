@@ -452,6 +452,7 @@ public class MapTests : Scene
         Assert.Equal(300 + rm.roomsHistory.Count, UnityEngine.Object.FindObjectOfType<ShopController>().GetComponent<Canvas>().sortingOrder);
         SceneManager.LoadScene("LevelsMap");
         Assert.Empty(rm.roomsHistory);
+        Assert.False(UI_Overlay.Instance.gameObject.activeSelf);
     }
 
     [Fact]
