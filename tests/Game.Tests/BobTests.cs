@@ -21,7 +21,6 @@ public class BobTests : Scene
         return bob;
     }
 
-    static void Call(object o, string method) => o.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(o, null);
     static string Anim(BobController bob) => bob.bob_animation.AnimationName;
     static Vector2 Screen(BobController bob) => LeanTouch.WorldToScreen(bob.transform.position);
 

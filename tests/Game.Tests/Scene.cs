@@ -63,6 +63,13 @@ public abstract class Scene : IDisposable
         return c;
     }
 
+    // A call the game makes to an internal or private method (a Type as target: a static one).
+    public static object Call(object target, string method, params object[] args)
+    {
+        var t = target as Type ?? target.GetType();
+        return t.GetMethod(method, BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target is Type ? null : target, args);
+    }
+
     public static void Set(object target, string field, object value) => Field(target.GetType(), field).SetValue(target, value);
     public static T Get<T>(object target, string field) => (T)Field(target.GetType(), field).GetValue(target);
 

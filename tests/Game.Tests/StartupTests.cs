@@ -11,10 +11,6 @@ using Xunit;
 
 public class StartupTests : Scene
 {
-    // The game's internal calls, as their callers in src make them
-    static object Call(object target, string method, params object[] args) =>
-        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
-
     static GoogleAnalyticsV4 Boot()
     {
         var ga = Make("GAv4", null, typeof(GoogleAnalyticsV4)).GetComponent<GoogleAnalyticsV4>();

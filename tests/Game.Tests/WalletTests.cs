@@ -7,12 +7,6 @@ using Xunit;
 
 public class WalletTests : Scene
 {
-    static object Call(object target, string name, params object[] args)
-    {
-        var t = target as System.Type ?? target.GetType();
-        return t.GetMethod(name, BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target is System.Type ? null : target, args);
-    }
-
     [Fact]
     public void Wallet_changes_are_raised_saved_and_read_back()
     {
