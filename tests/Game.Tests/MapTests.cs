@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class MapTests : Scene
 {
@@ -123,7 +125,7 @@ public class MapTests : Scene
     // Levels as the game saves them: "root-index:state" each.
     static void Save(string levels, string latest = null)
     {
-        var data = new System.Collections.Generic.List<string>();
+        var data = new List<string>();
         foreach (var l in levels.Split(' '))
             data.Add("{\"id\":\"" + l.Split(':')[0] + "\",\"foundCoins\":[],\"state\":" + l.Split(':')[1] + "}");
         PlayerPrefs.SetString("SavedLevels", "{\"levelsData\":[" + string.Join(",", data) + "]}");
@@ -223,7 +225,7 @@ public class MapTests : Scene
 
         chest.GetComponent<Button>().onClick.Invoke();
         Seconds(3);
-        var panel = UnityEngine.Object.FindObjectOfType<MapChestPanel>();
+        var panel = Object.FindObjectOfType<MapChestPanel>();
         if (video) panel.VideoRewardButton(); else panel.SimpleRewardButton();
         Seconds(video ? 6 : 4);
         Assert.Equal(coins + times * Consts.Instance.consts.chestOnMapReward, PlayerWallet.Wallet.coins);
@@ -253,7 +255,7 @@ public class MapTests : Scene
         Assert.Equal(VideoPrize.State.closed, prize.state);
         Assert.InRange(TimeManager.GetRestTime(TimeManager.LoadTimer("jar"), 600), 590, 600);
         Assert.StartsWith("9:5", prize.transform.Find("timer/text").GetComponent<Text>().text);
-        Assert.Null(UnityEngine.Object.FindObjectOfType<MapVideoPrizePanel>());
+        Assert.Null(Object.FindObjectOfType<MapVideoPrizePanel>());
     }
 
     [Fact]
@@ -266,7 +268,7 @@ public class MapTests : Scene
         Seconds(6);
         Assert.Equal(coins, PlayerWallet.Wallet.coins);
         Assert.Equal(VideoPrize.State.available, prize.state);
-        Assert.Null(UnityEngine.Object.FindObjectOfType<MapVideoPrizePanel>());
+        Assert.Null(Object.FindObjectOfType<MapVideoPrizePanel>());
 
         IronSource.RewardedVideoShowFails = false;
         var cooling = Prize(30);
@@ -338,7 +340,7 @@ public class MapTests : Scene
         Assert.False(Get<bool>(StageManager.GetInstance(), "showNoHeartPanel"));
         ModalWindows.instance.transform.Find("Root/nohearts").GetComponent<ModalWindow>().ButtonYes();
         Seconds(1);
-        Assert.True(UnityEngine.Object.FindObjectOfType<ShopController>().gameObject.activeSelf);
+        Assert.True(Object.FindObjectOfType<ShopController>().gameObject.activeSelf);
 
         Btn(mainRoadRoot, "Level3").GetComponent<Button>().onClick.Invoke();
         Seconds(3);
@@ -428,9 +430,9 @@ public class MapTests : Scene
     public void Rooms_open_and_close_with_their_animations_and_history()
     {
         var rm = RoomManager.Instance;
-        var changes = new System.Collections.Generic.List<RoomManager.RoomUI>();
+        var changes = new List<RoomManager.RoomUI>();
         rm.onChangeCurrentRoom += changes.Add;
-        var banner = new System.Collections.Generic.List<string>();
+        var banner = new List<string>();
         Application.RegisterLogCallback((m, st, t) => { if (m.EndsWith("Banner")) banner.Add(m); });
         rm.SetCurrentRoomUI(RoomManager.RoomUI.map);
         var panelGo = N("Panel", null, typeof(CanvasGroup));
@@ -449,7 +451,7 @@ public class MapTests : Scene
         Assert.Equal(new[] { "ShowBanner", "HideBanner", "ShowBanner" }, banner);
 
         rm.OpenShop(ShopController.ShopMode.moreHearts);
-        Assert.Equal(300 + rm.roomsHistory.Count, UnityEngine.Object.FindObjectOfType<ShopController>().GetComponent<Canvas>().sortingOrder);
+        Assert.Equal(300 + rm.roomsHistory.Count, Object.FindObjectOfType<ShopController>().GetComponent<Canvas>().sortingOrder);
         SceneManager.LoadScene("LevelsMap");
         Assert.Empty(rm.roomsHistory);
         Assert.False(UI_Overlay.Instance.gameObject.activeSelf);
@@ -480,14 +482,14 @@ public class MapTests : Scene
     }
 
     [Fact]
-    public void Map_buttons_open_the_roulette_and_the_dressing_room_behind_the_curtains()
+    public void Map_buttons_open_the_roulette_the_dressing_room_and_the_main_menu_behind_the_curtains()
     {
         var hud = N("Hud", null);
         var buttons = Add<UIMapButtons>(N("MapButtons", null), ("toHide", new[] { hud }));
         buttons.RouletteButton();
         Seconds(3);
         Assert.Equal(RoomManager.RoomUI.roulette, RoomManager.Instance.CurrentRoom.roomUI);
-        Assert.True(UnityEngine.Object.FindObjectOfType<UIRoulette>().gameObject.activeSelf);
+        Assert.True(Object.FindObjectOfType<UIRoulette>().gameObject.activeSelf);
         buttons.OpenDressingRoom();
         Seconds(3);
         Assert.Equal(RoomManager.RoomUI.dressingRoom, RoomManager.Instance.CurrentRoom.roomUI);
@@ -495,5 +497,9 @@ public class MapTests : Scene
         Assert.False(hud.activeSelf);
         RoomManager.Instance.dRoom.onClose();
         Assert.True(hud.activeSelf);
+        buttons.BackButton();
+        Seconds(3);
+        Assert.Equal(RoomManager.RoomUI.mainMenu, RoomManager.Instance.CurrentRoom.roomUI);
+        Assert.NotNull(Object.FindObjectOfType<UI_MainMenu>());
     }
 }
