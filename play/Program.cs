@@ -3,6 +3,8 @@
 using System;
 using Lean.Touch;
 using UnityEngine;
+using UnityEngine.UI;
+using Spine.Unity;
 
 public static class Program
 {
@@ -12,12 +14,26 @@ public static class Program
         new GameObject("InitGame").AddComponent<InitGame>();
         Run(120);
 
-        Debug.Log("== level ==");
+        Debug.Log("== map ==");
+        Host.Scenes["LevelsMap"] = BuildMap;
         Host.Scenes["Level_1"] = BuildLevel;
-        // what the map's "play" button does (UIMap.LoadCurrent)
-        StageManager.GetInstance().SetCurrentLevel(new MapInfo { trueIndex = 1, rootIndex = 0, sceneName = "Level_1" }, StageManager.GameMode.DEFAULT);
-        StageManager.GetInstance().SetCurrentRunFrom(StageManager.RunFrom.map);
-        LoadingManager.Instance.LoadLevel("Level_1");
+        // what the main menu's start button does (UI_MainMenu.NewGameBtn_Click)
+        LoadingManager.Instance.LoadLevel("LevelsMap");
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<UIMap>() == null; i++) Host.Step(1f / 60f);
+        var map = UnityEngine.Object.FindObjectOfType<UIMap>();
+        if (map == null) { Debug.LogError("the map did not load"); return; }
+        Run(120);
+        var latest = MapList.instance.GetTheLatestLevel();
+        Debug.Log("latest level: " + latest.rootIndex + "." + latest.trueIndex);
+        foreach (var b in map.mainRoadRoot.GetComponentsInChildren<MapButton>())
+            Debug.Log("button " + b.name + ": " + LevelSaveManager.GetLevelData(b.TrueIndex, b.RootIndex).state);
+        Debug.Log("== tap level 1 ==");
+        map.mainRoadRoot.Find("Level1").GetComponent<Button>().onClick.Invoke();
+        Run(180);
+        Debug.Log("level panel open: " + map.loadLevelPanel.activeSelf + ", level " + map.loadLevelPanel.GetComponent<MapLevelLoadPanel>().levelIndex.text);
+        Debug.Log("== play ==");
+        map.loadLevelPanel.transform.Find("play").GetComponent<Button>().onClick.Invoke();
+        Debug.Log("== level ==");
         for (int i = 0; i < 600 && Level.Instance == null; i++) Host.Step(1f / 60f);
         if (Level.Instance == null) { Debug.LogError("the level did not load"); return; }
 
@@ -41,6 +57,92 @@ public static class Program
     static void Run(int frames)
     {
         for (int i = 0; i < frames; i++) Host.Step(1f / 60f);
+    }
+
+    // What the LevelsMap scene holds: the raster layer (Content: the main road's buttons, shot into RawImages),
+    // the live layer (Scroll2) the map fills, the prototypes, the level panel with its "play" button, and UIMap.
+    static void BuildMap()
+    {
+        var sprites = ScriptableObject.CreateInstance<MapSprites>();
+        foreach (var f in typeof(MapSprites).GetFields()) if (f.FieldType == typeof(Sprite)) f.SetValue(sprites, new Sprite());
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        var canvas = Child("Canvas", null, typeof(RectTransform), typeof(Canvas)).transform;
+        var scroll = Child("Scroll", canvas);
+        var content = Child("Content", canvas, typeof(RectTransform)).transform;
+        ((RectTransform)content).sizeDelta = new Vector2(2160, 1920);
+        var mainRoad = Child("MainRoad", content).transform;
+        for (int i = 0; i < 3; i++) MapButton((i + 1).ToString(), mainRoad, 3 * i, sprites);
+        var scroll2 = Child("Scroll2", canvas, typeof(ScrollRect));
+        var content2 = Child("Content2", scroll2.transform, typeof(RectTransform)).transform;
+        var bob = Child("Bob", content2, typeof(RectTransform), typeof(SkeletonGraphic));
+        var bobSkin = bob.GetComponent<SkeletonGraphic>();
+        bobSkin.Initialize(false);
+        bobSkin.skeletonDataAsset.SetAnimation("Bob_jump_on_the_map2", 0.5f, ("move_bob", 0.2f));
+        Add<BobSuitsControllerUI>(bob, ("_animation", bobSkin));
+        var raw = Child("Raw", canvas, typeof(RectTransform), typeof(RawImage));
+        raw.SetActive(false);
+        var proto = MapButton("LevelButton", canvas, 0, sprites);
+        var gate = Child("gate", canvas, typeof(RectTransform), typeof(Image), typeof(Button));
+        Child("Text", Child("elements", gate.transform).transform, typeof(Text));
+        var gateAnim = Child("anim", gate.transform, typeof(SkeletonGraphic));
+        gateAnim.SetActive(false);
+        Add<MapGate>(gate, ("mapSprites", sprites), ("_animation", gateAnim.GetComponent<SkeletonGraphic>()));
+        var chest = Child("chest", canvas, typeof(RectTransform), typeof(Image), typeof(Button));
+        Child("Text", chest.transform, typeof(Text));
+        var chestAnim = Child("anim", chest.transform, typeof(RectTransform), typeof(SkeletonGraphic));
+        Add<MapChest>(chest, ("mapSprites", sprites), ("_animation", chestAnim.GetComponent<SkeletonGraphic>()));
+        proto.SetActive(false); gate.SetActive(false); chest.SetActive(false);
+        var panel = Child("StartLevelPanel", canvas, typeof(RectTransform), typeof(Image), typeof(UIAnimationBase));
+        var coinsRoot = Child("coins", panel.transform).transform;
+        for (int i = 0; i < 3; i++) Child("coin" + i, coinsRoot, typeof(Image));
+        var play = Child("play", panel.transform, typeof(Button)).GetComponent<Button>();
+        panel.SetActive(false);
+        Add<MapLevelLoadPanel>(panel, ("levelIndex", Child("index", panel.transform, typeof(Text)).GetComponent<Text>()),
+            ("chest", Child("chest", Child("chestSlot", panel.transform).transform)), ("star", Child("star", panel.transform)),
+            ("timePlayLocker", Child("locker", panel.transform)), ("coinsRoot", coinsRoot), ("mapSprites", sprites),
+            ("mainPanelImage", panel.GetComponent<Image>()), ("timePanel", Child("time", panel.transform)), ("bob", Child("bob", panel.transform)),
+            ("timePanelLockHint", Child("hint", panel.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>()));
+        var go = Child("UIMap", canvas);
+        go.SetActive(false);
+        Add<MapBobController>(go, ("bobT", bob.transform), ("_animation", bobSkin));
+        var map = Add<UIMap>(go, ("canvas", canvas.GetComponent<Canvas>()), ("scroll", scroll), ("scroll2", scroll2),
+            ("raw", raw.GetComponent<RawImage>()), ("content", content), ("content2", content2), ("contentForRaws", Child("Raws", canvas, typeof(RectTransform)).transform),
+            ("grid", Child("Grid", canvas, typeof(GridLayoutGroup)).GetComponent<GridLayoutGroup>()), ("camLoadingScreen", Child("CamLoading", canvas)),
+            ("mainRoadRoot", Child("MainRoadRoot", content2).transform), ("mainRoad", mainRoad), ("bonuses", Child("Bonuses", content).transform),
+            ("branchesRoot", Child("BranchesRoot", content2).transform), ("buttonPrefab", proto), ("gatePrefab", gate), ("chestPrefab", chest),
+            ("loadLevelPanel", panel), ("UIPanel", Child("UIPanel", canvas)), ("interactableRoot", Child("Interactable", canvas).transform),
+            ("butterfliesRoot", Child("Butterflies", canvas).transform), ("helpStart", Child("HelpStart", content).transform),
+            ("helpEnd", Child("HelpEnd", content).transform), ("blockPanel", Child("Block", canvas)));
+        map.helpEnd.position = new Vector3(10, 0);
+        play.onClick.AddListener(() => map.LoadCurrent(0));
+        go.SetActive(true);
+    }
+
+    static GameObject MapButton(string name, Transform parent, float x, MapSprites sprites)
+    {
+        var b = Child(name, parent, typeof(RectTransform), typeof(Image), typeof(Button));
+        b.transform.position = new Vector3(x, 0);
+        Child("text", b.transform, typeof(Text), typeof(Shadow), typeof(Outline));
+        Child("levelBase", b.transform, typeof(Image));
+        var el = Child("elements", b.transform).transform;
+        Child("starBase", el, typeof(Image)); Child("chest", el, typeof(Image));
+        var coins = Child("coins", el).transform;
+        for (int i = 0; i < 3; i++) Child("coin" + i, coins, typeof(Image));
+        var g = Child("graphics", b.transform, typeof(SkeletonGraphic));
+        g.SetActive(false);
+        Add<MapButton>(b, ("mapSprites", sprites), ("_graphics", g.GetComponent<SkeletonGraphic>()));
+        return b;
+    }
+
+    // A component with its serialized fields set before its Awake, as a scene loads it.
+    static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
+    {
+        bool active = go.activeSelf;
+        go.SetActive(false);
+        var c = go.AddComponent<T>();
+        foreach (var (f, v) in fields) SetField(c, f, v);
+        go.SetActive(active);
+        return c;
     }
 
     // What the level's scene holds: camera, touch, the level with its items, Bob's spawner and the level's UI root.
@@ -112,7 +214,7 @@ public static class Program
     static GameObject Child(string name, Transform parent, params Type[] components)
     {
         var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
+        if (parent != null) go.transform.SetParent(parent, false);
         foreach (var t in components) go.AddComponent(t);
         return go;
     }
