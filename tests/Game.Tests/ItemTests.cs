@@ -448,21 +448,27 @@ public class ItemTests : Scene
     }
 
     [Fact]
-    public void Bob_takes_the_bonus_key_and_the_HUD_key_lights()
+    public void Bob_takes_the_bonus_key_the_HUD_key_lights_and_its_events_fire()
     {
         NewLevel();
         var hudKey = Child(Make("UILevel").transform, "top_left/bonuskey", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
         hudKey.color = new Color(0, 0, 0, 1);
         var key = Item<ItemBonusKey>("key", new Vector3(3, 0, 0));
         Zone(key);
-        Listen(key, "OnBobEnter");
+        var fired = Listen(key, "OnBobEnter");
+        var later = new UnityEvent();
+        later.AddListener(() => fired[0] += 10);
+        key.GetComponent<BaseLevelItem>().ItemEvents[0].EventSequence.Add(new BaseLevelItem.ItemEventsSequence { delay = 0.5f, events = later });
         var bob = Bob(Vector3.zero);
         Frames(2);
         Assert.False(Level.Instance.Bonuses.FoundKey);
         Move(bob, key.transform.position);
         Assert.Equal(Color.white, hudKey.color);
         Assert.True(Level.Instance.Bonuses.FoundKey);
-        Assert.True(key == null);
+        Assert.False(key.transform.Find("physics").gameObject.activeInHierarchy);
+        Assert.Equal(1, fired[0]);
+        Seconds(0.5f);
+        Assert.Equal(11, fired[0]);
     }
 
     [Fact]

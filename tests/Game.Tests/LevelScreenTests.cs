@@ -155,15 +155,19 @@ public class LevelScreenTests : Scene
     }
 
     [Theory]
-    [InlineData(false, false, false, 15)]
-    [InlineData(true, true, false, 130)]
-    [InlineData(false, true, true, 0)]
-    public void A_completed_level_counts_the_found_coin_and_chest_and_flies_the_simple_or_video_doubled_reward_into_the_wallet(bool chest, bool video, bool videoFails, int reward)
+    [InlineData(false, false, false, 15, 0)]
+    [InlineData(true, true, false, 130, 0)]
+    [InlineData(false, true, true, 0, 0)]
+    [InlineData(false, false, false, 10, 2)]
+    public void A_completed_level_counts_the_found_coin_and_chest_and_flies_the_simple_or_video_doubled_reward_into_the_wallet(bool chest, bool video, bool videoFails, int reward, int foundBefore)
     {
         IronSource.RewardedVideoShowFails = videoFails;
+        // A replay: an earlier run found more coins than this one does.
+        if (foundBefore > 0) PlayerPrefs.SetString("SavedLevels", "{\"levelsData\":[{\"id\":\"0-5\",\"foundCoins\":[" + string.Join(",", new int[foundBefore]) + "],\"state\":2}]}");
+        LevelSaveManager.LoadLevels();
         var complete = Completed(new MapInfo { trueIndex = 5, sceneName = "Level5", hasCoins = true, hasChest = chest }, chest: chest);
         Assert.Equal(chest ? UI_LevelComplete.PanelType.CoinChest : UI_LevelComplete.PanelType.Coin, complete.type);
-        Assert.Equal(chest ? "65" : "15", complete.rewardCountText.text);
+        Assert.Equal(foundBefore > 0 ? "10" : chest ? "65" : "15", complete.rewardCountText.text);
         if (video) complete.VideoRewardButton(); else complete.SimpleRewardButton();
         Seconds(6);
         Assert.Equal(walletBefore + reward, PlayerWallet.Wallet.coins);

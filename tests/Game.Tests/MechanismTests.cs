@@ -410,6 +410,10 @@ public class MechanismTests : Scene
         Assert.Equal(new Vector2(0, 0.47f), DoorSize(door));
         Assert.False(DoorCollider(door).GetComponent<BoxCollider2D>().enabled);
         Assert.Equal(new[] { "Switched", "Switched" }, fired);
+        door.sizeColliderClose = new Vector2(0.3f, 0.47f); // shorter than it is thick: the width still grows
+        door.closeDoor();
+        Seconds(0.1f);
+        Assert.InRange(DoorCollider(door).localScale.x, 0.01f, 0.3f);
     }
 
     [Fact]

@@ -108,7 +108,7 @@ public class ItemTiledDoor : BaseItem {
 
         speedPosCollider = new Vector3((float)signX  * (posColliderOpen.x - posColliderClose.x) / completeTime , (float)signY * (posColliderOpen.y - posColliderClose.y) / completeTime);
 
-        signX = sizeColliderClose.x >= sizeColliderOpen.y ? 1 : -1;
+        signX = sizeColliderClose.x >= sizeColliderOpen.x ? 1 : -1;
         signY = (sizeColliderClose.y >= sizeColliderOpen.y) ? 1 : -1;
 
         speedSizeCollider = new Vector3((float)signX * (sizeColliderClose.x - sizeColliderOpen.x) / completeTime, (float)signY * (sizeColliderClose.y - sizeColliderOpen.y) / completeTime);
@@ -134,7 +134,7 @@ public class ItemTiledDoor : BaseItem {
 
         speedPosCollider = new Vector3((float)signX * (posColliderOpen.x - posColliderClose.x) / completeTime, (float)signY * (posColliderOpen.y - posColliderClose.y) / completeTime);
 
-        signX = (sizeColliderClose.x >= sizeColliderOpen.y) ? -1 : 1;
+        signX = (sizeColliderClose.x >= sizeColliderOpen.x) ? -1 : 1;
         signY = (sizeColliderClose.y >= sizeColliderOpen.y) ? -1 : 1;
 
         speedSizeCollider = new Vector3((float)signX * (sizeColliderClose.x - sizeColliderOpen.x) / completeTime, (float)signY * (sizeColliderClose.y - sizeColliderOpen.y) / completeTime);
@@ -160,7 +160,7 @@ public class ItemTiledDoor : BaseItem {
         speedPosCollider = new Vector3(Sign(signX * (posColliderOpen.x - posColliderClose.x)) * absolutSpeed * 0.5f,
             Sign(signY * (posColliderOpen.y - posColliderClose.y)) * absolutSpeed * 0.5f);
 
-        signX = sizeColliderClose.x >= sizeColliderOpen.y ? 1 : -1;
+        signX = sizeColliderClose.x >= sizeColliderOpen.x ? 1 : -1;
         signY = (sizeColliderClose.y >= sizeColliderOpen.y) ? 1 : -1;
 
         speedSizeCollider = new Vector3( Sign(signX * (sizeColliderClose.x - sizeColliderOpen.x)) * absolutSpeed,
@@ -196,7 +196,7 @@ public class ItemTiledDoor : BaseItem {
         speedPosCollider = new Vector3(Sign(signX * (posColliderOpen.x - posColliderClose.x)) * absolutSpeed * 0.5f,
             Sign(signY * (posColliderOpen.y - posColliderClose.y)) * absolutSpeed * 0.5f);
 
-        signX = (sizeColliderClose.x >= sizeColliderOpen.y) ? -1 : 1;
+        signX = (sizeColliderClose.x >= sizeColliderOpen.x) ? -1 : 1;
         signY = (sizeColliderClose.y >= sizeColliderOpen.y) ? -1 : 1;
 
         speedSizeCollider = new Vector3(Sign(signX * (sizeColliderClose.x - sizeColliderOpen.x)) * absolutSpeed,

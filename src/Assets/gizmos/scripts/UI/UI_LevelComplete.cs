@@ -135,8 +135,8 @@ public class UI_LevelComplete : MonoBehaviour {
         coinsCollected = StageManager.GetInstance().GetFoundCoinsCount();
         newCoinsCollected = coinsCollected - StageManager.GetInstance().alreadyFoundCoins2.Count;
 
-        if (coinsCollected < 0) {
-            coinsCollected = 0;
+        if (newCoinsCollected < 0) {
+            newCoinsCollected = 0;
         }
         
         Debug.Log("All coins collected: " + coinsCollected);

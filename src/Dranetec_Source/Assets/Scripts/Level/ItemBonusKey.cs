@@ -51,7 +51,7 @@ public class ItemBonusKey : BaseItem
 				});
 			}
 			Level.Instance.Bonuses.FoundKey = true;
-			UnityEngine.Object.Destroy(base.gameObject);
+			foreach (Transform child in base.transform) child.gameObject.SetActive(false);
 		}
 	}
 }
