@@ -1,4 +1,4 @@
-// Stand-in for Easy Mobile (EasyMobile: InAppPurchasing, IAPProduct, ProductMetadata, EM_Settings, IAPSettings): billing answers unpaid - nothing is owned and every purchase fails, unless a test's own TestOnly_ call says otherwise.
+// Stand-in for Easy Mobile (EasyMobile: InAppPurchasing, IAPProduct, ProductMetadata, EM_Settings, IAPSettings): billing starts itself on the first frame when the settings ask for automatic initialization, and answers unpaid - nothing is owned and every purchase fails, unless a test's own TestOnly_ call says otherwise.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,6 +20,7 @@ namespace EasyMobile
 
     public class IAPSettings
     {
+        public bool IsAutoInit { get; set; }
         public IAPProduct[] Products { get; set; } = new IAPProduct[0];
     }
 
@@ -64,7 +65,7 @@ namespace EasyMobile
 
         static readonly HashSet<string> ownedProducts = new HashSet<string>();
         static readonly List<Action> dueNextFrame = new List<Action>();
-        static bool initialized, initializing;
+        static bool initialized, initializing, launched;
 
         static InAppPurchasing()
         {
@@ -73,12 +74,14 @@ namespace EasyMobile
                 var due = dueNextFrame.ToArray();
                 dueNextFrame.Clear();
                 foreach (var action in due) action();
+                // At launch, as the plugin's runtime does when its settings ask for automatic initialization.
+                if (!launched) { launched = true; if (EM_Settings.InAppPurchasing.IsAutoInit) InitializePurchasing(); }
             };
             Host.Resetting += () =>
             {
                 InitializeSucceeded = null; PurchaseCompleted = null; PurchaseFailed = null;
                 PurchaseRequests.Clear(); ownedProducts.Clear(); dueNextFrame.Clear();
-                TestOnly_AllowPurchases = false; initialized = initializing = false;
+                TestOnly_AllowPurchases = false; initialized = initializing = launched = false;
             };
         }
 

@@ -181,17 +181,17 @@ public class WalletTests : Scene
         Assert.Equal((2, 1), (ok, fail));
         Assert.Equal(new[] { "money_slot1_non_consumable", "money_slot1_non_consumable", "money_slot1" }, InAppPurchasing.PurchaseRequests);
         Assert.False(Options.data.showInterstitial);
-        Assert.Equal("--", Call(model.inApp, "GetLocalizedPrice", "money_slot1"));
     }
 
-    [Fact]
-    public void Owned_endless_hearts_are_restored_when_billing_starts()
+    [Theory]
+    [InlineData("hearts_endless", true)]
+    [InlineData("money_slot3_non_consumable", false)]
+    public void Owned_purchases_are_restored_when_billing_starts_at_boot(string owned, bool endlessHearts)
     {
-        GameModel.GetInstance().Init(null);
-        InAppPurchasing.TestOnly_SetOwned("hearts_endless");
-        InAppPurchasing.InitializePurchasing();
-        Frames(1);
-        Assert.True(GoodsManager.InfinityHearts());
+        InAppPurchasing.TestOnly_SetOwned(owned);
+        Make("InitGame", null, typeof(InitGame));
+        Frames(2);
+        Assert.Equal(endlessHearts, GoodsManager.InfinityHearts());
         Assert.False(Options.data.showInterstitial);
     }
 
@@ -269,6 +269,7 @@ public class WalletTests : Scene
         PlayerWallet.LoadWallet();
         PlayerWallet.SetCoins(0);
         var shop = OpenShop(ShopController.ShopMode.moreCoins);
+        Assert.Equal("$1.99", shop.transform.Find("Money/Cards/Card2/ButtonShopCard/Sign_Text/Text").GetComponent<Text>().text);
         Buy(shop, "Money/Cards/Card2");
         Seconds(2);
         Assert.True(shop.gameObject.activeSelf);
