@@ -11,7 +11,11 @@ public static class Program
     public static void Main()
     {
         Debug.Log("== boot ==");
-        new GameObject("InitGame").AddComponent<InitGame>();
+        // the boot scene's InitGame, its Google Analytics object set as the scene sets it
+        var boot = new GameObject("InitGame");
+        boot.SetActive(false);
+        boot.AddComponent<InitGame>().googleAnalytics = new GameObject("GAv4").AddComponent<GoogleAnalyticsV4>();
+        boot.SetActive(true);
         Run(120);
 
         Debug.Log("== map ==");
@@ -51,6 +55,7 @@ public static class Program
         for (int i = 0; i < 1200 && !completed; i++) Host.Step(1f / 60f);
         Debug.Log(completed ? "== level complete ==" : "== level not complete ==");
         Debug.Log("SavedLevels: " + PlayerPrefs.GetString("SavedLevels"));
+        foreach (var e in GoogleAnalyticsV4.LoggedEvents) Debug.Log("analytics: " + e.Category + " " + e.Action);
         Debug.Log("== end ==");
     }
 

@@ -16,9 +16,8 @@ public class EnemyTests : Scene
 
     public EnemyTests()
     {
-        level = Add<Level>(Make("Level"));
+        level = LevelKit.NewLevel();
         level.OnLevelFailEvent += (s, e) => failed = true;
-        Make("Main Camera", null, typeof(Camera)).tag = "MainCamera";
         Make("MasterAudio", null, typeof(MasterAudio));
         var suit = ScriptableObject.CreateInstance<BobSuit>();
         Add<BobSuitsManager>(Make("BobSuitsManager"), ("suitsList", new List<SuitMarket> { new SuitMarket { suit = suit } }));

@@ -11,6 +11,7 @@ static class LevelKit
 {
     public static Level NewLevel()
     {
+        GameModel.GetInstance().Init(new GameObject("GoogleAnalytics").AddComponent<GoogleAnalyticsV4>()); // as the boot's InitGame does
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
         new GameObject("LeanTouch").AddComponent<LeanTouch>();
         return new GameObject("Level").AddComponent<Level>();
@@ -116,6 +117,26 @@ public class LevelTests : Scene
         Assert.Contains("\"state\":2", PlayerPrefs.GetString("SavedLevels"));
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void The_level_reports_its_start_fail_and_completion_to_the_analytics_that_have_consent(bool consent)
+    {
+        Options.data.consent_analytic = consent;
+        StageManager.GetInstance().SetCurrentLevel(new MapInfo { trueIndex = 2 }, StageManager.GameMode.DEFAULT);
+        var level = LevelKit.NewLevel();
+        LevelKit.List(LevelKit.Door(new Vector3(0, -3)));
+        Frames(1);
+        level.FailLevel();
+        level.RestatCheckpointLevel();
+        LevelKit.Bob(new Vector3(0, 0));
+        Seconds(2);
+        Assert.Equal(new[] { "level_start Level_2", "level_fail Level_2", "level_complete Level_2" }, UnityEngine.Analytics.Analytics.Sent.ConvertAll(e => e.name + " " + e.data["level_name"]));
+        Assert.Equal(consent ? new[] { "fb_level_start", "fb_level_fail", "fb_level_complete" } : new string[0], Facebook.Unity.FB.LoggedEvents.ConvertAll(e => e.Name));
+        Assert.Equal(consent ? new[] { "Start Level_2", "Fail Level_2", "Complete Level_2" } : new string[0], GameAnalyticsSDK.GameAnalytics.ProgressionEvents.ConvertAll(e => e.Key + " " + e.Value));
+        Assert.Equal(consent ? 3 : 0, GoogleAnalyticsV4.LoggedEvents.Count);
+    }
+
     [Fact]
     public void The_level_pauses_ends_once_restarts_from_a_checkpoint_and_holds_its_waits_while_paused()
     {
@@ -200,6 +221,14 @@ public class LevelTests : Scene
         Assert.Equal(new[] { ItemCoin.CoinColor.blue }, StageManager.GetInstance().foundCoins);
         Level.Instance.CompleteLevel();
         Assert.Contains("\"foundCoins\":[1,0]", PlayerPrefs.GetString("SavedLevels"));
+        // the next level, where no coin was ever found, shows its pink coin
+        StageManager.GetInstance().SetCurrentLevel(new MapInfo { trueIndex = 2 }, StageManager.GameMode.DEFAULT);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Level_2");
+        LevelKit.NewLevel();
+        pink = LevelKit.Coin(new Vector3(1, 0), ItemCoin.CoinColor.pink);
+        LevelKit.List(pink);
+        Frames(1);
+        Assert.True(pink.activeSelf);
     }
 
     [Fact]

@@ -40,6 +40,8 @@ public class Level : MonoBehaviour
                 list.DoAwake();
         }
 
+        // the items don't see the last level's found coins: Init sets up this level's and hides the found ones
+        StageManager.GetInstance().alreadyFoundCoins.Clear();
         if (OnLevelStartEvent != null) OnLevelStartEvent(this, new LevelStartEventArgs());
 
         // open the curtains of the loading that brought us here
@@ -47,6 +49,7 @@ public class Level : MonoBehaviour
         if (loading != null && loading.loadingProcess) loading.FinishLoading();
 
         StageManager.GetInstance().Init();
+        GameModel.GetInstance().analytic.LogStartLevel();
     }
 
     // Waits for the given seconds of level time: the wait holds while the level is paused
@@ -82,6 +85,7 @@ public class Level : MonoBehaviour
         IsPauseLevel = true;
         StageManager.GetInstance().LevelComplete();
         if (OnLevelCompleteEvent != null) OnLevelCompleteEvent(this, new LevelCompleteEventArgs());
+        GameModel.GetInstance().analytic.LogCompleteLevel();
     }
 
     public void CompleteLevelTime()
@@ -91,6 +95,7 @@ public class Level : MonoBehaviour
         StageManager.GetInstance().LevelTimeComplete();
         SetPause(true);
         if (OnTimeCompleteEvent != null) OnTimeCompleteEvent(this, new LevelTimeEventArgs());
+        GameModel.GetInstance().analytic.LogCompleteLevel();
     }
 
     public void FailLevel()
@@ -99,6 +104,7 @@ public class Level : MonoBehaviour
         isLevelEnded = true;
         IsPauseLevel = true;
         if (OnLevelFailEvent != null) OnLevelFailEvent(this, new LevelFailEventArgs());
+        GameModel.GetInstance().analytic.LogFailLevel();
     }
 
     public void RestatCheckpointLevel()
