@@ -67,7 +67,7 @@ namespace UnityEngine
             return so;
         }
 
-        // { "name", "active", "tag", "layer", "position", "rotation" (euler), "scale", "components": [{ "type", "enabled", "fields" }], "children": [...] }
+        // { "name", "active", "tag", "layer", "position", "rotation" (euler), "scale", "components": [{ "type", "enabled", "fields" }], "children": [...] }; an event field: { "persistentCalls": [{ "target": "@path", "method", "argument" }] }
         static GameObject Prefab(string file)
         {
             using var doc = JsonDocument.Parse(File.ReadAllText(file));

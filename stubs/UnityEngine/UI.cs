@@ -1,4 +1,4 @@
-// Stand-in for Unity UI (UnityEngine.UI): graphics, text, buttons, scroll rects and layout components as plain state holders; nothing is drawn or laid out.
+// Stand-in for Unity UI (UnityEngine.UI): graphics, text, buttons, toggles, scroll rects and layout components as plain state holders; nothing is drawn or laid out.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -41,13 +41,16 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
-        public class ButtonClickedEvent : UnityEvent { }
+        [System.Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
     public class Toggle : Selectable
     {
-        public bool isOn;
+        [System.Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        public bool isOn { get => state; set { if (state == value) return; state = value; onValueChanged.Invoke(value); } }
+        bool state;
     }
 
     public class ScrollRect : MonoBehaviour

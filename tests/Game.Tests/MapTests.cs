@@ -460,25 +460,22 @@ public class MapTests : Scene
     [Fact]
     public void Escape_closes_the_current_room_and_quits_from_the_main_menu()
     {
-        var close = N("Close", null, typeof(Button)).GetComponent<Button>();
-        int closed = 0;
-        close.onClick.AddListener(() => closed++);
-        Add<EscapeListener>(N("Panel", null), ("mainRoom", RoomManager.RoomUI.startLevelPanel), ("closeButton", close));
-        Add<EscapeListener>(N("Menu", null), ("mainRoom", RoomManager.RoomUI.mainMenu));
         RoomManager.Instance.SetCurrentRoomUI(RoomManager.RoomUI.map);
+        foreach (var room in new[] { RoomManager.Rooms.dressingRoom, RoomManager.Rooms.roulette, RoomManager.Rooms.shopCoins })
+        {
+            RoomManager.Instance.OpenRoom(room);
+            Seconds(2);
+            var screen = Object.FindObjectOfType<EscapeListener>().gameObject;
+            Input.PressKey(KeyCode.Escape);
+            Seconds(3);
+            Assert.False(screen.activeSelf);
+            Assert.Equal(RoomManager.RoomUI.map, RoomManager.Instance.CurrentRoom.roomUI);
+        }
+        RoomManager.Instance.OpenRoom(RoomManager.Rooms.mainMenu);
+        Frames(1);
         Input.PressKey(KeyCode.Escape);
         Frames(2);
-        Assert.Equal(0, closed);
-
-        RoomManager.Instance.SetCurrentRoomUI(RoomManager.RoomUI.startLevelPanel);
-        Input.PressKey(KeyCode.Escape);
-        Frames(2);
-        Assert.Equal(1, closed);
-
-        RoomManager.Instance.SetCurrentRoomUI(RoomManager.RoomUI.mainMenu);
-        Input.PressKey(KeyCode.Escape);
-        Frames(2);
-        Assert.Equal((1, 1), (closed, Application.QuitCalls));
+        Assert.Equal(1, Application.QuitCalls);
     }
 
     [Fact]

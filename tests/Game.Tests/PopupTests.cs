@@ -65,26 +65,26 @@ public class PopupTests : Scene
     [Fact]
     public void The_GDPR_window_saves_the_consents_opens_the_pages_and_is_recorded_as_shown()
     {
-        var go = Make("GDPR");
-        var settings = Make("Settings", go.transform);
-        for (int i = 1; i <= 3; i++) Make("Toggle" + i, settings.transform, typeof(Toggle));
-        var gdpr = Add<GDPRWindow>(go, ("mainWindow", Make("Main", go.transform)), ("settingsWindow", settings), ("privacy_url", "https://p"), ("term_url", "https://t"));
-        gdpr.ClickAds(false);
-        gdpr.ClickPush(false);
-        gdpr.ShowSettingsWindow();
+        RoomManager.Instance.OpenRoom(RoomManager.Rooms.mainMenu);
+        Frames(1);
+        var gdpr = UnityEngine.Object.FindObjectOfType<GDPRWindow>();
+        void Click(string button) => gdpr.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+        Toggle T(int i) => gdpr.settingsWindow.transform.Find("Toggle" + i).GetComponent<Toggle>();
+        Click("MainWindow/Settings");
         Assert.False(gdpr.mainWindow.activeSelf);
-        Assert.False(settings.transform.Find("Toggle1").GetComponent<Toggle>().isOn);
-        Assert.True(settings.transform.Find("Toggle2").GetComponent<Toggle>().isOn);
+        Assert.True(T(1).isOn && T(2).isOn && T(3).isOn);
+        T(1).isOn = T(3).isOn = false;
         Assert.False(IronSource.Agent.Consent.Value);
-        gdpr.ClickAnalytic(false);
-        Assert.False(Options.data.consent_analytic || Options.data.consent_push);
-        gdpr.ClickPrivacy();
-        gdpr.ClickTerms();
-        Assert.Equal(new[] { "https://p", "https://t" }, Application.OpenedURLs);
-        gdpr.ShowMainWindow();
-        gdpr.CloseMainWindow();
+        Assert.False(Options.data.consent_ads || Options.data.consent_push);
+        Assert.True(Options.data.consent_analytic);
+        Click("SettingsWindow/Back");
+        Click("MainWindow/Privacy");
+        Click("MainWindow/Terms");
+        Assert.Equal(new[] { "https://example.com/privacy", "https://example.com/terms" }, Application.OpenedURLs);
+        Assert.DoesNotContain("Music_Chapter1_Love", DarkTonic.MasterAudio.MasterAudio.PlayedSounds);
+        Click("MainWindow/Accept");
         Assert.True(Options.data.showGDPR);
-        Assert.False(go.activeSelf);
+        Assert.False(gdpr.gameObject.activeSelf);
         Assert.Contains("Music_Chapter1_Love", DarkTonic.MasterAudio.MasterAudio.PlayedSounds);
     }
 

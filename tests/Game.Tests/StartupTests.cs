@@ -108,11 +108,9 @@ public class StartupTests : Scene
     static UI_MainMenu MainMenu()
     {
         SceneManager.LoadScene("MainMenu");
-        var go = Make("UI_MainMenu", null, typeof(Canvas));
-        var menu = Add<UI_MainMenu>(go, ("gdprWindow", Make("GDPR")), ("buttonStart", Make("Start")));
-        menu.gdprWindow.SetActive(false);
+        RoomManager.Instance.OpenRoom(RoomManager.Rooms.mainMenu);
         Frames(1);
-        return menu;
+        return Object.FindObjectOfType<UI_MainMenu>();
     }
 
     [Fact]
