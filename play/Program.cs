@@ -97,7 +97,8 @@ public static class Program
         var chestAnim = Child("anim", chest.transform, typeof(RectTransform), typeof(SkeletonGraphic));
         Add<MapChest>(chest, ("mapSprites", sprites), ("_animation", chestAnim.GetComponent<SkeletonGraphic>()));
         proto.SetActive(false); gate.SetActive(false); chest.SetActive(false);
-        var panel = Child("StartLevelPanel", canvas, typeof(RectTransform), typeof(Image), typeof(UIAnimationBase));
+        var panel = Child("StartLevelPanel", canvas, typeof(RectTransform), typeof(Image), typeof(ScaleUIAnimation));
+        panel.GetComponent<ScaleUIAnimation>().panel = (RectTransform)panel.transform;
         var coinsRoot = Child("coins", panel.transform).transform;
         for (int i = 0; i < 3; i++) Child("coin" + i, coinsRoot, typeof(Image));
         var play = Child("play", panel.transform, typeof(Button)).GetComponent<Button>();
@@ -109,6 +110,7 @@ public static class Program
             ("timePanelLockHint", Child("hint", panel.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>()));
         var go = Child("UIMap", canvas);
         go.SetActive(false);
+        Add<MapTooltips>(go, ("hand", Child("hand", Child("HandRoot", canvas).transform, typeof(SkeletonGraphic), typeof(CanvasGroup)).GetComponent<SkeletonGraphic>()));
         Add<MapBobController>(go, ("bobT", bob.transform), ("_animation", bobSkin));
         var map = Add<UIMap>(go, ("canvas", canvas.GetComponent<Canvas>()), ("scroll", scroll), ("scroll2", scroll2),
             ("raw", raw.GetComponent<RawImage>()), ("content", content), ("content2", content2), ("contentForRaws", Child("Raws", canvas, typeof(RectTransform)).transform),

@@ -29,6 +29,9 @@ public class MapTooltips : MonoBehaviour
 
     public void ShowHandAtPos(Vector3 pos)
     {
+        handRoot.position = pos;
+        StopAllCoroutines();
+        StartCoroutine(ShowHand());
     }
 
     public void Hide()

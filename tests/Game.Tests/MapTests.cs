@@ -108,6 +108,7 @@ public class MapTests : Scene
         var panelGo = Panel(canvas).gameObject;
         var go = N("UIMap", canvas);
         go.SetActive(false);
+        Add<MapTooltips>(go, ("hand", N("hand", T("HandRoot", canvas), typeof(SkeletonGraphic), typeof(CanvasGroup)).GetComponent<SkeletonGraphic>()));
         Add<MapBobController>(go, ("bobT", bob), ("_animation", bobSkin));
         map = Add<UIMap>(go, ("canvas", canvas.GetComponent<Canvas>()), ("scroll", scroll.gameObject), ("scroll2", scroll2.gameObject),
             ("raw", raw.GetComponent<RawImage>()), ("content", content), ("content2", content2), ("contentForRaws", T("Raws", canvas, typeof(RectTransform))),
@@ -362,6 +363,24 @@ public class MapTests : Scene
         Seconds(0.5f);
         Assert.Equal(0f, hand.GetComponent<CanvasGroup>().alpha);
         Assert.False(hand.transform.parent.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Tutorial_hand_shows_at_the_next_level_after_the_idle_time_and_hides_on_a_press()
+    {
+        Save("0-1:2", "{\"trueIndex\":1,\"rootIndex\":0}");
+        StartMap();
+        var handRoot = map.GetComponent<MapTooltips>().hand.transform.parent;
+        Seconds(2);
+        Assert.False(handRoot.gameObject.activeSelf);
+        Seconds(2);
+        Assert.True(handRoot.gameObject.activeSelf);
+        Assert.Equal(Btn(mainRoadRoot, "Level2").transform.position, handRoot.position);
+        Assert.Equal(1f, handRoot.GetComponentInChildren<CanvasGroup>().alpha);
+
+        Btn(mainRoadRoot, "Level2").GetComponent<Button>().onClick.Invoke();
+        Seconds(1);
+        Assert.False(handRoot.gameObject.activeSelf);
     }
 
     [Fact]

@@ -579,6 +579,8 @@ public class UIMap : MonoBehaviour
     public void PressedMapButton(MapButton mb)
     {
         Debug.Log("Pressed MapButton " + mb.GetMapInfo().trueIndex);
+        noActionTimer = 0;
+        mapTooltips.Hide();
         LevelSaveManager.LevelData buttonData = LevelSaveManager.GetLevelData(mb.TrueIndex, mb.RootIndex);
         LevelSaveManager.LevelData currentData = LevelSaveManager.GetLevelData(currentLevel.TrueIndex, currentLevel.RootIndex);
         if (buttonData.state == LevelSaveManager.LevelState.CLOSED)
@@ -698,6 +700,15 @@ public class UIMap : MonoBehaviour
 
     void Update()
     {
+        if (!inited || noActionTimer > timeForTooltip || RoomManager.Instance.CurrentRoom.roomUI != RoomManager.RoomUI.map)
+        {
+            return;
+        }
+        noActionTimer += Time.deltaTime;
+        if (noActionTimer > timeForTooltip)
+        {
+            mapTooltips.ShowHandAtPos((nextLevel != null ? nextLevel : currentLevel).transform.position);
+        }
     }
 
     IEnumerator ScrollByBobMoving(MapButton mapButton)
