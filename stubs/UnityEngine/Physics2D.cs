@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine 2D physics): bodies move by velocity and gravity, colliders overlap-test each fixed step and send OnTrigger*2D / OnCollision*2D; queries test the same shapes. No collision response.
+// Stand-in for Unity (UnityEngine 2D physics): bodies move by velocity and gravity, a hinge joint's body follows its connected body, colliders overlap-test each fixed step and send OnTrigger*2D / OnCollision*2D; queries test the same shapes. No collision response.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -12,7 +12,8 @@ namespace UnityEngine
 
     public class Rigidbody2D : Component
     {
-        public RigidbodyType2D bodyType;
+        RigidbodyType2D type;
+        public RigidbodyType2D bodyType { get => type; set { type = value; if (value == RigidbodyType2D.Static) { v = Vector2.zero; angularVelocity = 0f; } } }
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public bool simulated = true;
         public RigidbodyConstraints2D constraints;
@@ -44,11 +45,28 @@ namespace UnityEngine
             if (bodyType == RigidbodyType2D.Dynamic)
                 velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
             force = Vector2.zero;
+            var keep = KeepBodiesUnder();
             if (moveTo.HasValue) { position = moveTo.Value; moveTo = null; }
             else if (v != Vector2.zero) position += v * dt;
             if (angularVelocity != 0f && (constraints & RigidbodyConstraints2D.FreezeRotation) == 0)
                 transform.rotation = Quaternion.Euler(0, 0, angularVelocity * dt) * transform.rotation;
+            keep();
         }
+
+        // Unity simulates each body in world space: the bodies under this one stay where they are when it moves (call the result after the move).
+        internal Action KeepBodiesUnder()
+        {
+            var under = new List<(Transform t, Vector3 p, Quaternion r)>();
+            foreach (var rb in GetComponentsInChildren<Rigidbody2D>())
+                if (rb != this && rb.simulated) under.Add((rb.transform, rb.transform.position, rb.transform.rotation));
+            return () => { foreach (var (t, p, r) in under) { t.position = p; t.rotation = r; } };
+        }
+    }
+
+    // Unity's hinge joint, plain: the connected body carries the dynamic body holding the joint (no forces, motor or limits).
+    public class HingeJoint2D : Behaviour
+    {
+        public Rigidbody2D connectedBody;
     }
 
     public abstract class Collider2D : Behaviour
@@ -210,8 +228,21 @@ namespace UnityEngine
 
         public static bool Simulate(float step)
         {
+            // A dynamic body holding a joint moves with its connected body, not by itself.
+            var held = new List<(Rigidbody2D body, Rigidbody2D to, Vector2 was)>();
+            foreach (var j in Object.FindObjectsOfType<HingeJoint2D>())
+            {
+                var body = j.GetComponent<Rigidbody2D>();
+                if (j.isActiveAndEnabled && body != null && body.bodyType == RigidbodyType2D.Dynamic && j.connectedBody != null && j.connectedBody.simulated && j.connectedBody.gameObject.activeInHierarchy)
+                    held.Add((body, j.connectedBody, j.connectedBody.position));
+            }
             foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>())
-                if (rb != null && rb.simulated && rb.gameObject.activeInHierarchy) rb.Step(step);
+                if (rb != null && rb.simulated && rb.gameObject.activeInHierarchy && !held.Exists(h => h.body == rb)) rb.Step(step);
+            foreach (var (body, to, was) in held)
+            {
+                body.velocity = to.velocity;
+                if (to.position != was) { var keep = body.KeepBodiesUnder(); body.position += to.position - was; keep(); }
+            }
 
             var cols = Live(-1);
             var shapes = new Shape2D[cols.Count];

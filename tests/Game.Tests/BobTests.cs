@@ -253,13 +253,14 @@ public class BobTests : Scene
         platform.GetComponent<Rigidbody2D>().isKinematic = true;
         platform.GetComponent<Rigidbody2D>().velocity = new Vector2(1, 2);
         Add<PlatformPhysicsControl>(platform, ("myRb", platform.GetComponent<Rigidbody2D>()));
-        var body = bob.GetComponent<Rigidbody2D>();
+        var body = bob.rigid_circle;
         body.velocity = new Vector2(0.5f, 0);
         Frames(3);
         Assert.Equal(new Vector2(0.5f, 2), body.velocity);
         Level.Instance.PauseLevel();
-        body.velocity = Vector2.zero;
+        Vector3 held = bob.transform.position;
         Frames(3);
         Assert.Equal(Vector2.zero, body.velocity);
+        Assert.Equal(held, bob.transform.position);
     }
 }

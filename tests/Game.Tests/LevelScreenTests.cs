@@ -309,12 +309,15 @@ public class LevelScreenTests : Scene
         var bob = LevelKit.Bob(Vector3.zero);
         Frames(2);
         btn.PauseLevel();
+        Vector3 held = bob.transform.position;
         Seconds(2);
         Assert.True(Level.Instance.IsPauseLevel);
+        Assert.Equal(held, bob.transform.position);
         Assert.Equal(0, bob.bob_animation.timeScale);
         Assert.Equal(RoomManager.RoomUI.levelPause, Room);
         btn.ResumeLevel();
         Seconds(3);
+        Assert.True(bob.transform.position.y < held.y);
         Assert.Equal(1, bob.bob_animation.timeScale);
         Assert.False(Level.Instance.IsPauseLevel);
         Assert.Equal(RoomManager.RoomUI.levelGame, Room);
@@ -406,9 +409,11 @@ public class LevelScreenTests : Scene
         Seconds(4);
         Assert.Same(sprites[1], go.GetComponent<Image>().sprite);
         Assert.Equal("jump", go.GetComponentInChildren<SkeletonGraphic>().Skeleton.Skin.Name);
+        float y = bob.transform.position.y;
         button.UseAbility();
         Assert.Equal(7f, bob.rigid_circle.velocity.y);
         Frames(30);
+        Assert.True(bob.transform.position.y > y + 1f);
         bool flipped = bob.isFlipped;
         Add<UI_FlipButton>(Make("flip")).PressFlipButton();
         Assert.NotEqual(flipped, bob.isFlipped);

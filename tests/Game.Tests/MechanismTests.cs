@@ -365,7 +365,7 @@ public class MechanismTests : Scene
         var bob = Bob(-2, 0);
         var jump = bob.GetComponent<JumpAbility>();
         jump.CanUseAbility = false;
-        bob.GetComponent<Rigidbody2D>().velocity = new Vector2(2, 0);
+        bob.rigid_circle.velocity = new Vector2(2, 0);
         Begin();
         for (int i = 0; i < 300 && !bob.isBlocked; i++) Frames(1);
         Assert.True(bob.isBlocked);
@@ -457,6 +457,7 @@ public class MechanismTests : Scene
         spring.ImpulseVector = new Vector2(0, 8);
         var crate = Body(Make("Crate", null, typeof(BoxCollider2D)), RigidbodyType2D.Dynamic);
         Begin();
+        crate.velocity = new Vector2(0, -3);
         spring.SpringActivate();
         Assert.Equal(new Vector2(0, 8), crate.velocity);
         Assert.Equal("sideways", Anim(spring, "graphics"));
