@@ -48,7 +48,13 @@ public class MapLevelLoadPanel : MonoBehaviour
             chest.SetActive(lvlData.foundChest);
             isNeedShowTimeModeLocker = lvlData.state != LevelSaveManager.LevelState.PASSED && lvlData.state != LevelSaveManager.LevelState.PASSED_TIME;
         }
-        else SetCoins(null);
+        else
+        {
+            SetCoins(null);
+            star.SetActive(false);
+            chest.transform.parent.gameObject.SetActive(mapInfo.hasChest);
+            chest.SetActive(false);
+        }
         timePlayLocker.SetActive(isNeedShowTimeModeLocker);
         
         KillChestDelayedCall();

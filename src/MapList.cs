@@ -11,7 +11,7 @@ public class MapList : MonoBehaviour
         {
             if (_instance == null)
             {
-                GameObject mapManager = Resources.Load("MapManager/MapManager") as GameObject;
+                GameObject mapManager = Instantiate(Resources.Load("MapManager/MapManager")) as GameObject;
                 mapManager.SetActive(true);
                 _instance= mapManager.GetComponent<MapList>();
             }

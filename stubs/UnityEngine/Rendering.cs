@@ -170,7 +170,7 @@ namespace UnityEngine
         static RemoteSettings() { Host.Resetting += () => { Values.Clear(); Completed = null; }; }
         public static void ForceUpdate() => Completed?.Invoke(true, true, 200);
         public static string[] GetKeys() => new List<string>(Values.Keys).ToArray();
-        public static int GetInt(string key) => Values.TryGetValue(key, out var v) ? Convert.ToInt32(v, CultureInfo.InvariantCulture) : 0;
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) ? Convert.ToInt32(v, CultureInfo.InvariantCulture) : defaultValue;
         public static bool GetBool(string key) => Values.TryGetValue(key, out var v) && Convert.ToBoolean(v, CultureInfo.InvariantCulture);
         public static string GetString(string key) => Values.TryGetValue(key, out var v) ? Convert.ToString(v, CultureInfo.InvariantCulture) : "";
     }

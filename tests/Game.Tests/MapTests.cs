@@ -89,6 +89,8 @@ public class MapTests : Scene
         var branch = T("Branch2", bonuses);
         Add<MapBranchRoot>(branch.gameObject, ("mainRoadButton", templates[1].GetComponent<MapButton>()));
         Gate(branch, 3.5f, 3); LevelButton("b1", branch, 4, 3); Chest(branch, 5);
+        var branch3 = T("Branch3", bonuses);
+        Add<MapBranchRoot>(branch3.gameObject, ("mainRoadButton", templates[2].GetComponent<MapButton>())); LevelButton("b1", branch3, 7, 3);
         var scroll2 = T("Scroll2", canvas, typeof(ScrollRect));
         scroller = scroll2.GetComponent<ScrollRect>();
         var content2 = T("Content2", scroll2, typeof(RectTransform));
@@ -139,6 +141,7 @@ public class MapTests : Scene
     public void Catalogue_finds_levels_by_index_and_name_and_keeps_the_latest()
     {
         var list = MapList.instance;
+        Assert.Same(list, Object.FindObjectOfType<MapList>());
         Assert.Equal("Level_2", list.GetMapInfoByIndex(2, 0).sceneName);
         Assert.Equal("Level_2_1", list.GetMapInfoByIndex(1, 2).sceneName);
         Assert.Equal(3, list.GetMapInfoByName("Level_3").trueIndex);
@@ -160,6 +163,7 @@ public class MapTests : Scene
         Assert.Same(sprites.levelClosed, Btn(mainRoadRoot, "Level3").transform.Find("levelBase").GetComponent<Image>().sprite);
         Assert.Equal(new Vector3(0, 0.3f), bob.position);
         Assert.Equal(3, map.contentForRaws.childCount);
+        Assert.Equal((1, 3), (branchesRoot.Find("Branch3").GetComponentInChildren<MapButton>().TrueIndex, branchesRoot.Find("Branch3").GetComponentInChildren<MapButton>().RootIndex));
         Assert.IsType<RenderTexture>(map.contentForRaws.GetChild(2).GetComponent<RawImage>().texture);
 
         level2.GetComponent<Button>().onClick.Invoke();
@@ -305,6 +309,7 @@ public class MapTests : Scene
 
         panel.SetInfo(MapList.instance.GetMapInfoByIndex(1, 0));
         Assert.True(panel.timePlayLocker.activeSelf && panel.bob.activeSelf);
+        Assert.False(panel.chest.activeSelf);
         Assert.False(panel.timePanel.activeSelf);
     }
 

@@ -12,6 +12,7 @@ public class SuitTests : Scene
     public void Owned_and_worn_suits_are_saved_and_read_back()
     {
         Assert.Equal(BobSuits.standard, Suits.GetCurrentSuit().suitName);
+        Assert.Same(Suits, Object.FindObjectOfType<BobSuitsManager>());
         Assert.Equal(5, Suits.GetAvailableSuitsOnMarket().Count);
         BobSuit raised = null;
         Suits.OnUpdateCurrentSuit += s => raised = s;

@@ -53,6 +53,7 @@ public class WalletTests : Scene
         Assert.True(PlayerWallet.AreHeartsFull());
         PlayerWallet.SetHearts(2);
         PlayerWallet.AddHearts(-1);
+        Assert.True(PlayerWallet.TryToSpendHearts(5));
         Assert.Equal(2, PlayerWallet.Wallet.hearts);
     }
 
@@ -156,7 +157,7 @@ public class WalletTests : Scene
         for (int n = 1; n <= 6; n++) { RemoteSettings.Values["gp_Hearts_Price_Lot" + n] = 10 * n; RemoteSettings.Values["gp_Coins_Quantity_Lot" + n] = 7; }
         RemoteSettings.ForceUpdate();
         var c = Consts.Instance;
-        Assert.Equal((6, true, 60, 0), (c.consts.maxHearts, c.consts.Show_Banner, c.heartsShop[5].coins, c.heartsShop[5].count));
+        Assert.Equal((6, true, 60, 4), (c.consts.maxHearts, c.consts.Show_Banner, c.heartsShop[5].coins, c.heartsShop[5].count));
         Assert.Equal(7, c.GetCoinsShopGoodsByName("money_slot3").count);
     }
 

@@ -32,7 +32,7 @@ public class BobSuitsManager : MonoBehaviour {
         get{
             if (_instance == null) {
 				Debug.Log ("Creating BobSuitManager...");
-				BobSuitsManager instance = (Resources.Load ("BobSuitsManager/BobSuitsManager") as GameObject).GetComponent<BobSuitsManager> ();
+				BobSuitsManager instance = (Instantiate (Resources.Load ("BobSuitsManager/BobSuitsManager")) as GameObject).GetComponent<BobSuitsManager> ();
 				instance.LoadPlayerSuits ();
 				_instance = instance;
             }

@@ -313,9 +313,9 @@ public class UIMap : MonoBehaviour
 
     void CreateButtonsForBrunches()
     {
-        int branchIndex = 1;
         for (int i = 0; i < bonuses.childCount; i++)
         {
+            int branchIndex = 1;
             GameObject newBranch = new GameObject();
             newBranch.name = bonuses.GetChild(i).name;
             newBranch.transform.SetParent(branchesRoot, false);
@@ -595,10 +595,10 @@ public class UIMap : MonoBehaviour
         MapBobController.instance.MoveBobTo(mb.transform.position);
         if (scrolling != null)
         {
-            base.StopCoroutine(ScrollByBobMoving2(mb));
+            base.StopCoroutine(scrolling);
         }
 
-        base.StartCoroutine(ScrollByBobMoving2(mb));
+        scrolling = base.StartCoroutine(ScrollByBobMoving2(mb));
     }
 
     void ActivateChest(MapChest chest2)

@@ -97,7 +97,7 @@ public static class PlayerWallet {
     }
     public static bool TryToSpendHearts(int price) {
         var am = GoodsManager.InfinityHearts();
-        if (price < 0 & am) {
+        if (price > 0 & am) {
             price = 0;
         }
 

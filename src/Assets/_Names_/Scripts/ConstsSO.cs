@@ -140,8 +140,8 @@ public class ConstsSO : ScriptableObject
         {
             string heartQName = "Hearts_Quantity_Lot";
             string heartPriceName = "Hearts_Price_Lot";
-            int heartQ = RemoteSettings.GetInt(prefix + heartQName + t);
-            int heartPrice = RemoteSettings.GetInt(prefix + heartPriceName + t);
+            int heartQ = RemoteSettings.GetInt(prefix + heartQName + t, Consts.Instance.heartsShop[t - 1].count);
+            int heartPrice = RemoteSettings.GetInt(prefix + heartPriceName + t, Consts.Instance.heartsShop[t - 1].coins);
 
             var heart = Consts.Instance.heartsShop[t - 1];
 
@@ -149,7 +149,7 @@ public class ConstsSO : ScriptableObject
             heart.coins = heartPrice;
 
             string moneyQName = "Coins_Quantity_Lot";
-            int moneyQ = RemoteSettings.GetInt(prefix + moneyQName + t);
+            int moneyQ = RemoteSettings.GetInt(prefix + moneyQName + t, Consts.Instance.coinsShop[t - 1].count);
 
             var money = Consts.Instance.coinsShop[t - 1];
             money.count = moneyQ;

@@ -84,6 +84,6 @@ public class FlyngCoin : MonoBehaviour
         }
         if (onComplete != null)
             onComplete();
-        gameObject.SetActive(false);
+        Destroy(gameObject);
     }
 }

@@ -172,6 +172,7 @@ public class MapBobController : MonoBehaviour
 
         yield return StartCoroutine(TurnProcess(start, end));
 
+            _animation.AnimationState.Event -= OnBobEvent;
             _animation.AnimationState.Event += OnBobEvent;
 
             SetBobAnimation(BobAnimations.Bob_jump_on_the_map2);

@@ -96,6 +96,7 @@ public class MapChestPanel : MonoBehaviour
 
     public void SimpleRewardButton()
     {
+        rewardCoins = GetSimpleRewardValue();
         RewardButton(buttonRewardSimple.transform);
     }
 

@@ -48,7 +48,7 @@ public class SuitCard : MonoBehaviour
         GetComponentInChildren<BobSuitsControllerUI>().UpdateSuit(suit.suit, true);
         priceText.text = BobSuitsManager.Instance.GetSuitPrice(suit).ToString();
         transform.Find("Button").gameObject.SetActive(!_bought);
-        UpdateSkeletonMaterial(bought);
+        UpdateSkeletonMaterial(_bought);
     }
 
     public void UpdateCard(bool bought)
@@ -60,7 +60,7 @@ public class SuitCard : MonoBehaviour
         }
         transform.Find("Button").gameObject.SetActive(!_bought);
 
-        UpdateSkeletonMaterial(bought);
+        UpdateSkeletonMaterial(_bought);
     }
 
     public BobSuit GetSuit()
