@@ -81,6 +81,7 @@ public class MyConsole : MonoBehaviour
 		else 
 		{
 			repeatStack = 0; 
+			lastStack = stackTrace;
 			stack += stackTrace;
 		}
 

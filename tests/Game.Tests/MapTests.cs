@@ -479,6 +479,12 @@ public class MapTests : Scene
         SceneManager.LoadScene("LevelsMap");
         Assert.Empty(rm.roomsHistory);
         Assert.False(UI_Overlay.Instance.gameObject.activeSelf);
+        rm.RemoveRoomUIFromHistory(RoomManager.RoomUI.shop);
+        rm.SetCurrentRoomUI(RoomManager.RoomUI.shop);
+        bool shown = false;
+        rm.CloseRoom(RoomManager.RoomUI.shop, null, () => shown = true);
+        Assert.True(shown);
+        Assert.Empty(rm.roomsHistory);
     }
 
     [Fact]

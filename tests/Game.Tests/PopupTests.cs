@@ -178,7 +178,7 @@ public class PopupTests : Scene
         var pass = modal.GetWindowByType(ModalWindows.WindowType.needToPassLevel);
         Assert.Equal("noInternet", common.transform.Find("panel/Message").GetComponent<Localize>().Term);
         Assert.False(pass.activeSelf);
-        common.GetComponent<ModalWindow>().ButtonCancel();
+        Input.PressKey(KeyCode.Escape);
         Seconds(0.4f);
         Assert.True(pass.activeSelf);
         Assert.Equal(" 5 ", pass.transform.Find("panel/Number").GetComponent<TextMeshProUGUI>().text);
@@ -189,11 +189,12 @@ public class PopupTests : Scene
     {
         var go = Make("Panel", null, typeof(RectTransform), typeof(CanvasGroup));
         var block = Make("Block");
+        var moveBlock = Make("MoveBlock");
         var rt = go.GetComponent<RectTransform>();
         UIAnimationBase[] anims =
         {
             Add<AlphaOffUIAnimation>(go, ("canvasGroup", go.GetComponent<CanvasGroup>()), ("blockPanel", Make("AlphaBlock"))),
-            Add<MoveUIAnimation>(go, ("panel", rt), ("start", Vector3.zero), ("end", new Vector3(0, 900, 0)), ("showFunc", EasingFunction.Ease.EaseOutBack)),
+            Add<MoveUIAnimation>(go, ("panel", rt), ("start", Vector3.zero), ("end", new Vector3(0, 900, 0)), ("showFunc", EasingFunction.Ease.EaseOutBack), ("blockPanel", moveBlock)),
             Add<ScaleUIAnimation>(go, ("panel", rt), ("blockPanel", block)),
         };
         int done = 0;
@@ -208,6 +209,11 @@ public class PopupTests : Scene
         Seconds(1.1f);
         Assert.Equal(6, done);
         Assert.Equal((1f, 0f, 1f), (go.GetComponent<CanvasGroup>().alpha, rt.localPosition.y, rt.localScale.x));
+        anims[1].Hide(null);
+        anims[2].Hide(null);
+        Frames(1);
+        go.SetActive(false);
+        Assert.False(moveBlock.activeSelf || block.activeSelf);
     }
 
     [Fact]

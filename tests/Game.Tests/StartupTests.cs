@@ -148,6 +148,19 @@ public class StartupTests : Scene
         MainMenu().NewGameBtn_Click();
         Seconds(1.2f);
         Assert.Equal("LevelsMap", SceneManager.GetActiveScene().name);
+
+        // from the main menu over the map, level 1 loads without the map's banner
+        LevelSaveManager.UpdateLevelState(new MapInfo { trueIndex = 1 }, LevelSaveManager.LevelState.AVAILABLE);
+        LoadingManager.Instance.FinishLoading();
+        RoomManager.Instance.SetCurrentRoomUI(RoomManager.RoomUI.map);
+        RoomManager.Instance.OpenRoom(RoomManager.Rooms.mainMenu);
+        Seconds(1.2f);
+        var banner = new List<string>();
+        Application.RegisterLogCallback((m, st, t) => { if (m.EndsWith("Banner")) banner.Add(m); });
+        Object.FindObjectOfType<UI_MainMenu>().NewGameBtn_Click();
+        Seconds(1.2f);
+        Assert.Equal(MapList.instance.road[0].sceneName, SceneManager.GetActiveScene().name);
+        Assert.Empty(banner);
     }
 
     [Fact]

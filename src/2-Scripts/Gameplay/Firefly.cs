@@ -116,6 +116,7 @@ public class Firefly : BaseItem
 		{
 			yield return null;
 		}
+		_fireflyAnimation.state.Event -= OnAnimationEvent;
 		
 		_beamAnimation.gameObject.SetActive(true);
 		_beamAnimation.state.SetAnimation(0, "light", false);

@@ -68,7 +68,7 @@ public class UI_MainMenu : MonoBehaviour
             StageManager.GetInstance().SetCurrentLevel(mapInfo, StageManager.GameMode.DEFAULT);
             LoadingManager.Instance.LoadLevel(MapList.instance.GetMapInfoByIndex(1, 0).sceneName);
         }
-        if (SceneManager.GetActiveScene().name == "LevelsMap")
+        else if (SceneManager.GetActiveScene().name == "LevelsMap")
         {
             LoadingManager.Instance.LoadRoom(RoomManager.Rooms.none);
             LoadingManager.Instance.OnCurtainsClosed += CloseMainMenu;

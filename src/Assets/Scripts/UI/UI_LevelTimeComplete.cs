@@ -85,7 +85,7 @@ public class UI_LevelTimeComplete : MonoBehaviour
 
 	private void ShowVideoButton(Spine.TrackEntry trackEntry)
 	{
-		star.GetComponent<Spine.Unity.SkeletonGraphic>().AnimationState.Complete -= ShowVideoButton;
+		star.GetComponent<Spine.Unity.SkeletonGraphic>().AnimationState.Complete -= AfterStar;
 		btnVideox2.SetActive(true);
 		TransformUtil.setScaleXY(btnVideox2.transform, 0.5f, 0.5f);
 		LeanTween.scale(btnVideox2, Vector3.one, 0.3f);

@@ -7,6 +7,7 @@ public class UI_MenuButton : MonoBehaviour
 		if (StageManager.GetInstance().IsLevelCompleted())
 		{
 			MapInfo info = StageManager.GetInstance().GetCurrentMapInfo();
+            GetComponentInParent<UI_LevelComplete>().OnClosePanel -= OnClosePanel;
             GetComponentInParent<UI_LevelComplete>().OnClosePanel += OnClosePanel;
             if (!info.hasCoins && !info.hasStar)
                 GetComponentInParent<UI_LevelComplete>().CloseAndLoad();

@@ -27,7 +27,7 @@ public class ColorChanger : MonoBehaviour {
             currentID += sign;
             if (currentID >= colors.Length || currentID < 0) {
                 sign *= -1;
-                currentID += sign * 2;
+                currentID = Mathf.Clamp(currentID + sign * 2, 0, colors.Length - 1);
             }
 
             process = false;

@@ -36,7 +36,7 @@ public class TextChangeNotifier : MonoBehaviour
 
         if (text != null && previousText != text.text)
         {
-            isDirty = true;
+            previousText = text.text;
             DoOnChanged(true);
         }
     }

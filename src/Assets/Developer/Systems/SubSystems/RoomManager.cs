@@ -37,7 +37,7 @@ public class RoomManager : MonoBehaviour
         UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnLoadScene;
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnLoadScene;
     }
@@ -119,7 +119,7 @@ public class RoomManager : MonoBehaviour
 
     public void RemoveRoomUIFromHistory(RoomUI room)
     {
-        if (roomsHistory[roomsHistory.Count - 1].roomUI == room)
+        if (roomsHistory.Count > 0 && roomsHistory[roomsHistory.Count - 1].roomUI == room)
         {
             roomsHistory.RemoveAt(roomsHistory.Count - 1);
         }
@@ -303,7 +303,7 @@ public class RoomManager : MonoBehaviour
                 if (onHideComplete != null)
                     onHideComplete();
 
-                if (toShow.animation != null)
+                if (toShow != null && toShow.animation != null)
                 {
                     Debug.Log("toShow has animation");
                     toShow.animation.Log();
@@ -329,7 +329,7 @@ public class RoomManager : MonoBehaviour
             if (onHideComplete != null)
                 onHideComplete();
 
-            if (toShow.animation != null)
+            if (toShow != null && toShow.animation != null)
             {
                 Debug.Log("toShow hasn animation");
                 toShow.animation.Log();

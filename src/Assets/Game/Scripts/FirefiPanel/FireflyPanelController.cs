@@ -165,6 +165,8 @@ public class FireflyPanelController : MonoBehaviour {
         float time = .5f;
         if (!turn)
             _animation.material = alphaMat;
+        else
+            _animation.material = noramlMat;
         if(GetComponent<UnityEngine.UI.GraphicRaycaster>())
             GetComponent<UnityEngine.UI.GraphicRaycaster>().enabled = turn;
         float t = 0;

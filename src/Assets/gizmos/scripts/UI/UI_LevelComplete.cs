@@ -564,7 +564,7 @@ public class UI_LevelComplete : MonoBehaviour {
 		btnRestart.transform.SetSiblingIndex(panel.transform.GetSiblingIndex() + 1);
 		btnMenu.transform.SetSiblingIndex(panel.transform.GetSiblingIndex() + 1);
 		LeanTween.moveLocalY(btnMenu, btnMenu.transform.localPosition.y + 100, 0.2f).setEaseOutCubic();
-        LeanTween.moveLocalY(btnRestart, btnMenu.transform.localPosition.y + 100, 0.2f).setEaseOutCubic();
+        LeanTween.moveLocalY(btnRestart, btnRestart.transform.localPosition.y + 100, 0.2f).setEaseOutCubic();
 	}
 
 	void MovePanel(TrackEntry trackEntry) {
@@ -663,7 +663,7 @@ public class UI_LevelComplete : MonoBehaviour {
         rewardAnimation.gameObject.SetActive(true);
         rewardAnimation.AnimationState.SetAnimation(0, "animation", false);
         rewardAnimation.AnimationState.Complete += OnCoinsFromButtonComplete;
-        StartCoroutine(CountCoins(rewardCoins, rewardCoins + GetAdsRewardValue(), 1f, coinsCountTime));
+        StartCoroutine(CountCoins(rewardCoins, GetAdsRewardValue(), 1f, coinsCountTime));
         rewardCoins = GetAdsRewardValue();
     }
 

@@ -83,5 +83,9 @@ public class MoveUIAnimation : UIAnimationBase
     void OnDisable()
     {
         process = false;
+        if (blockPanel != null)
+        {
+            blockPanel.SetActive(false);
+        }
     }
 }

@@ -135,11 +135,11 @@ public class PauseUIAnimation : UIAnimationBase
         center.transform.SetParent(centralImage.transform.parent,false);
         center.transform.localPosition = centralImage.localPosition;
 
-        titleContainer.SetParent(center.transform,false);
-        centralImage.SetParent(center.transform,false);
-        mapButton.SetParent(center.transform,false);
-        resumeButton.SetParent(center.transform,false);
-        restartButton.SetParent(center.transform,false);
+        titleContainer.SetParent(center.transform,true);
+        centralImage.SetParent(center.transform,true);
+        mapButton.SetParent(center.transform,true);
+        resumeButton.SetParent(center.transform,true);
+        restartButton.SetParent(center.transform,true);
         LeanTween.scale(center.gameObject, Vector3.one * 0, 0.3f).setEase(LeanTweenType.easeInBack);
 
         yield return new WaitForSeconds(0.15f);

@@ -79,5 +79,9 @@ public class ScaleUIAnimation : UIAnimationBase
     void OnDisable()
     {
         process = false;
+        if (blockPanel != null)
+        {
+            blockPanel.SetActive(false);
+        }
     }
 }

@@ -153,19 +153,19 @@ public class ModalWindows : MonoBehaviour
 
     public void CloseCurrent()
     {
-        if (history.Count > 0) history[history.Count - 1].GetComponent<ModalWindow>().CloseMe();
+        if (history.Count > 0) history[0].GetComponent<ModalWindow>().CloseMe();
     }
 
     public ModalWindow GetCurrent()
     {
-        if (history.Count > 0) return history[history.Count - 1].GetComponent<ModalWindow>();
+        if (history.Count > 0) return history[0].GetComponent<ModalWindow>();
         return null;
     }
 
     private void OnEscape(RoomManager.RoomUI room)
     {
         if (room != RoomManager.RoomUI.modalWindow) return;
-        if (history.Count > 0) history[history.Count - 1].GetComponent<ModalWindow>().ButtonCancel();
+        if (history.Count > 0) history[0].GetComponent<ModalWindow>().ButtonCancel();
     }
 
     public GameObject GetWindowByType(WindowType type)
