@@ -38,6 +38,7 @@ namespace UnityEngine
             if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f;
         }
         public void MovePosition(Vector2 p) => moveTo = p;
+        public bool IsTouching(Collider2D collider) => Physics2D.Touching(this, collider);
 
         internal void Step(float dt)
         {
@@ -210,6 +211,14 @@ namespace UnityEngine
         static Physics2D()
         {
             Host.Resetting += () => { gravity = new Vector2(0f, -9.81f); contacts.Clear(); };
+        }
+
+        // Whether one of the body's colliders touched the collider at the last step.
+        internal static bool Touching(Rigidbody2D body, Collider2D collider)
+        {
+            foreach (var c in contacts.Values)
+                if (ReferenceEquals(c.a, collider) && c.b.attachedRigidbody == body || ReferenceEquals(c.b, collider) && c.a.attachedRigidbody == body) return true;
+            return false;
         }
 
         // Colliders that take part: enabled, on an active object, their body (if any) simulated.

@@ -12,6 +12,9 @@ namespace UnityEngine
         public string sortingLayerName = "Default";
         Material shared;
         public Material sharedMaterial { get => shared ??= new Material(); set => shared = value; }
+        Material own;
+        // the renderer's own copy of its material, made on first use; the shared one stays as it is
+        public Material material => shared != null && ReferenceEquals(shared, own) ? own : (own = shared = new Material(sharedMaterial));
         protected virtual Vector2 LocalSize => Vector2.one;
         public Bounds bounds
         {

@@ -178,6 +178,8 @@ public class ItemTests : Scene
         c.SetConditionValue(5);
         c.DoTrigger();
         Assert.Equal(new[] { 0, 1, 2, 2 }, fired);
+        var none = Make("none").AddComponent<ItemTriggerCondition>();
+        Assert.True(System.Threading.Tasks.Task.Run(() => none.IncConditionValue(1)).Wait(2000));
     }
 
     [Fact]
@@ -333,6 +335,9 @@ public class ItemTests : Scene
         a.Switch();
         Seconds(0.6f);
         Assert.Equal(3, Shots());
+        a.TurnOn();
+        Seconds(2f);
+        Assert.Equal(4, Shots());
     }
 
     [Fact]
@@ -358,7 +363,7 @@ public class ItemTests : Scene
         Make("Pool", null, typeof(Pool));
         Bob(new Vector3(-20, 10, 0));
         Cannon(Vector3.zero, ("speed", 5f), ("BeforeShootTime", 0.1f), ("ShootTime", 10f));
-        var mirror = Item<ItemMirror2>("mirror", new Vector3(3, 0, 0), ("rotationSpeed", 450f));
+        var mirror = Item<ItemMirror2>("mirror", new Vector3(3, 0, 0));
         Child(mirror, "big");
         Child(mirror, "small");
         var button = Child(mirror, "userButton");
@@ -383,7 +388,7 @@ public class ItemTests : Scene
         Assert.False(ball.gameObject.activeSelf);
 
         mirror.RotateBase();
-        Seconds(0.2f);
+        Seconds(0.5f);
         Assert.Equal(0f, Angle(rotated.transform), 1);
         Assert.Equal(0f, Angle(button.transform), 1);
     }
@@ -408,6 +413,7 @@ public class ItemTests : Scene
         Assert.Equal(0f, ball.GetVelocity().x, 3);
         Assert.Equal(5f, ball.GetVelocity().y, 3);
         Seconds(0.7f);
+        brick.BulletHit();
         Assert.Equal(1, broken);
         Assert.Equal("destroy", brick.transform.Find("graphics").GetComponent<SkeletonAnimation>().AnimationName);
         Seconds(1.1f);
@@ -491,6 +497,7 @@ public class ItemTests : Scene
         Seconds(0.5f);
         Assert.Equal(Vector2.zero, balls[0].GetVelocity());
         Assert.Equal(Vector2.zero, balls[1].GetVelocity());
+        Assert.Equal(2, DarkTonic.MasterAudio.MasterAudio.PlayedSounds.FindAll(x => x == "Bullet_Explosion").Count);
         Assert.False(bob.isDead);
         Seconds(0.3f);
         Assert.True(bob.isDead);

@@ -176,6 +176,12 @@ public class MechanismTests : Scene
         Seconds(0.5f);
         Assert.True(lift.GetComponent<Rigidbody2D>().velocity.y > 1f);
         Assert.Equal(lift.GetComponent<Rigidbody2D>().velocity.y, bob.rigid_circle.velocity.y);
+        bob.transform.position = top.position + new Vector3(0, 0.95f); // his sensor leaves the top, his touch box stays on it
+        Frames(1);
+        Assert.Contains(bob.GetComponent<Rigidbody2D>(), top.GetComponent<PlatformPhysicsControl>().myObjects);
+        bob.transform.position = top.position + new Vector3(0, 3);
+        Frames(1);
+        Assert.Empty(top.GetComponent<PlatformPhysicsControl>().myObjects);
     }
 
     [Fact]
@@ -334,6 +340,7 @@ public class MechanismTests : Scene
         Assert.Equal(new[] { "SwitchBrick", "SwitchBrick" }, fired);
         LevelCheckpointService.Instance.RestoreToCheckpoint();
         Assert.True(Solid(a));
+        Assert.Equal("unit_has", Anim(a, "graphics"));
         Assert.False(Solid(b));
     }
 
@@ -375,6 +382,12 @@ public class MechanismTests : Scene
         Assert.Equal(Vector3.one, bob.transform.localScale);
         Assert.True(jump.CanUseAbility);
         Assert.Contains("Teleporting_Tube", Sounds);
+        Seconds(1);
+        bob.transform.position = new Vector3(-0.6f, 0); // standing still at the tube's mouth
+        for (int i = 0; i < 300 && !bob.isBlocked; i++) Frames(1);
+        Assert.True(bob.isBlocked);
+        for (int i = 0; i < 300 && bob.isBlocked; i++) Frames(1);
+        Assert.Equal(6f, X(bob), 1);
     }
 
     ItemTiledDoorSwitch Door()
@@ -524,6 +537,7 @@ public class MechanismTests : Scene
         fire.SwitchFire();
         Seconds(2);
         Assert.False(Burning(fire));
+        Assert.Equal("fade", Anim(fire, "graphics"));
         Assert.False(fire.IsOn);
     }
 
@@ -605,12 +619,16 @@ public class MechanismTests : Scene
     [Fact]
     public void HintFadesItsPartsInAndOut()
     {
-        var hint = Item<ItemHint>("Hint", 0, 0, null, ("arrow", Sprite), ("hand", Sprite));
+        var hint = Item<ItemHint>("Hint", 0, 0, null, ("arrow", Sprite), ("hand", Sprite), ("mark", new[] { typeof(MeshRenderer) }));
+        var shared = Make("Other", null, typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial;
+        hint.transform.Find("mark").GetComponent<MeshRenderer>().sharedMaterial = shared;
         hint.onHintShow = new UnityEvent();
         hint.onHintShow.AddListener(() => fired.Add("show"));
         var arrow = hint.transform.Find("arrow").GetComponent<SpriteRenderer>();
         Begin();
         Assert.False(arrow.enabled);
+        Assert.Equal(1f, shared.color.a);
+        Assert.Equal(0f, hint.transform.Find("mark").GetComponent<MeshRenderer>().sharedMaterial.color.a);
         hint.Show();
         Seconds(0.6f);
         Assert.InRange(arrow.color.a, 0.3f, 0.99f);

@@ -68,7 +68,7 @@ public class ItemCannon : BaseItem, IFixEditor
 
         Shoot();
         _animatorOver.AnimationState.SetAnimation(0, "shoot_over", false);
-        _animatorUnder.Update(0);
+        _animatorOver.Update(0);
 
         _animatorUnder.AnimationState.SetAnimation(0, "shoot_under", false);
         _animatorUnder.Update(0);
@@ -174,9 +174,8 @@ public class ItemCannon : BaseItem, IFixEditor
 
     void UpdateByState()
     {
-        if (sleep)
-            StopAllCoroutines();
-        else
+        StopAllCoroutines();
+        if (!sleep)
             StartCoroutine(ShootTimer(BeforeShootTime));
     }
 
@@ -235,7 +234,7 @@ public class ItemCannon : BaseItem, IFixEditor
         UpdateByState();
 
         _animatorOver.AnimationState.SetAnimation(0, "catch_cannonball_over", false);
-        _animatorUnder.Update(0);
+        _animatorOver.Update(0);
 
         _animatorUnder.AnimationState.SetAnimation(0, "catch_cannonball_under", false);
         _animatorUnder.Update(0);

@@ -108,6 +108,7 @@ public class ItemChest : BaseItem
     {
         base.RemoveLevelItemEvents();
         Lean.Touch.LeanTouch.OnFingerDown -= OnFingerDown;
+        Lean.Touch.LeanTouch.OnFingerUp -= OnFingerUp;
     }
 
     void OnFingerDown(Lean.Touch.LeanFinger finger)
@@ -132,6 +133,7 @@ public class ItemChest : BaseItem
         if (IsLevelOnPause)
             return;
         SendEventType(EVENT_PRESSED, "Pressed");
+        Lean.Touch.LeanTouch.OnFingerUp += OnFingerUp;
         if(!showingHint)
             StartCoroutine(ShowHint());
     }

@@ -105,6 +105,7 @@ public class ItemFire : BaseItem
     private void FadeAnimation(bool immediately = false)
     {
         SendEventType(EVENT_SWITCH_OFF, "ToSwitchOff");
+        graphicsAnimation.AnimationState.Complete -= EndStartBurnAnimation;
         graphicsAnimation.loop = false;
         graphicsAnimation.AnimationName = "fade";
         if (immediately)

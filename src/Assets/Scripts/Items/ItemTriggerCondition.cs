@@ -44,6 +44,9 @@ public class ItemTriggerCondition : BaseItem {
 	}
 
 	protected void CheckValue() {
+		if(conditionCount <= 0)
+			return;
+
 		while(conditionValue >= conditionCount)
 			conditionValue -= conditionCount;
 

@@ -35,7 +35,8 @@ public class PhysicsDisabler : BaseItem
     {
         if (obj.GetComponent<Collider2D>())
         {
-            obj.GetComponent<Collider2D>().enabled = value;
+            foreach (Collider2D collider in obj.GetComponents<Collider2D>())
+                collider.enabled = value;
         }
     }
 }

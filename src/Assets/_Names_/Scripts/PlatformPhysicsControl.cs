@@ -36,7 +36,7 @@ public class PlatformPhysicsControl : MonoBehaviour
     {
         var rb = col.GetComponentInParent<Rigidbody2D>();
         
-        if (!myObjects.Contains(rb))
+        if (!myObjects.Contains(rb) || rb.IsTouching(GetComponent<Collider2D>()))
             return;
         
         myObjects.Remove(rb);

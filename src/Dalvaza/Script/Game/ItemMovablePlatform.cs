@@ -145,6 +145,7 @@ public class ItemMovablePlatform : BaseItem
     }
     NextPoint = CurrentWayPoints[0];
     CheckPoint();
+    CurrentWayPoints.RemoveAt(0);
     int SlowMotion = 10;
     Rigidbody2D rb = transform.Find("physics").GetComponentInParent<Rigidbody2D>();
     while (true)

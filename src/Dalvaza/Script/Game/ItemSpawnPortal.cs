@@ -58,6 +58,7 @@ public class ItemSpawnPortal : BaseItem
 
   void OnBobComplete(TrackEntry trackEntry)
   {
+    BobController.instance.bob_animation.AnimationState.Complete -= OnBobComplete;
     process = true;
   }
 

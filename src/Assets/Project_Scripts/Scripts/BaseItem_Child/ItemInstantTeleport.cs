@@ -70,7 +70,7 @@ public class ItemInstantTeleport : BaseItem
         if (mainType == TeleportType.onlyExit) return;
         if (afterwork) return;
         if (working) return;
-        if (col.transform.parent.name != "physics_states")
+        if (col.transform.parent == null || col.transform.parent.name != "physics_states")
         {
             return;
         }
@@ -160,7 +160,7 @@ public class ItemInstantTeleport : BaseItem
         end.z = obj.transform.position.z;
         Rigidbody2D rigid = obj.GetComponent<Rigidbody2D>();
         float distance = Vector3.Distance(start, end);
-        float time = distance / rigid.velocity.magnitude;
+        float time = distance / Mathf.Max(rigid.velocity.magnitude, horizontalEnteringSpeed);
         for (float timeX = time, t = 0f; t <= 1f; t += Time.deltaTime / timeX)
         {
             obj.transform.position = Vector3.Lerp(start, end, t);

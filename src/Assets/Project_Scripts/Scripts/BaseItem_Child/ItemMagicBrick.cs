@@ -54,6 +54,8 @@ public class ItemMagicBrick : BaseItem, ICheckpoint
 
         if(isActive == false){
             SetAnimation(Animations.no_unit);
+        }else{
+            SetAnimation(Animations.unit_has);
         }
         EnableTouch(isActive);
         EnablePhysic(isActive);

@@ -80,7 +80,7 @@ public class ItemMirror2 : BaseItem, IFixEditor
         {
 
             rotatedBase.rotation = Quaternion.RotateTowards(rotatedBase.rotation,
-                target, Time.deltaTime * rotationSpeed);
+                target, Time.deltaTime * rotationSpeed * speedMultiply);
             CorrectButton();
             if (Mathf.Abs(rotatedBase.rotation.eulerAngles.z - target.eulerAngles.z) < 0.1f)
             {

@@ -14,6 +14,10 @@ public class ItemBreakableBrick : BaseEnemy
 
 	public override void BulletHit()
 	{
+		if (this.graphics.AnimationName == "destroy")
+		{
+			return;
+		}
 		this.graphics.AnimationState.SetAnimation(0, "destroy", false);
 		this.graphics.AnimationState.Complete += this.OnDestroyComplete;
 		if (this.OnDestroyEvent != null)

@@ -117,6 +117,10 @@ public class ItemBullet : BaseItem
 
 	public void Crash()
 	{
+		if (!this.bulletCollider.enabled)
+		{
+			return;
+		}
 		this.PlaySound("Bullet_Explosion");
 		this.rigid.velocity = Vector2.zero;
 		this.bulletCollider.enabled = false;

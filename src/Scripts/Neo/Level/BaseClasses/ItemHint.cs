@@ -138,22 +138,22 @@ public class ItemHint : BaseItem
         {
             if (obj.GetComponent<MeshRenderer>().sharedMaterial.HasProperty("_FillPhase"))
             {
-                obj.GetComponent<MeshRenderer>().sharedMaterial.SetFloat("_FillPhase", 1 - alpha / 255f);
+                obj.GetComponent<MeshRenderer>().material.SetFloat("_FillPhase", 1 - alpha / 255f);
             }
             else if (obj.GetComponent<MeshRenderer>().sharedMaterial.HasProperty("_TintColor"))
             {
-                obj.GetComponent<MeshRenderer>().sharedMaterial.SetColor("_TintColor", ChangeColorAlpha(obj.GetComponent<MeshRenderer>().sharedMaterial.GetColor("_TintColor"), alpha));
+                obj.GetComponent<MeshRenderer>().material.SetColor("_TintColor", ChangeColorAlpha(obj.GetComponent<MeshRenderer>().material.GetColor("_TintColor"), alpha));
             }
             else if (obj.GetComponent<MeshRenderer>().sharedMaterial.HasProperty("_Color"))
             {
-                obj.GetComponent<MeshRenderer>().sharedMaterial.SetColor("_Color", ChangeColorAlpha(obj.GetComponent<MeshRenderer>().sharedMaterial.GetColor("_Color"), alpha));
+                obj.GetComponent<MeshRenderer>().material.SetColor("_Color", ChangeColorAlpha(obj.GetComponent<MeshRenderer>().material.GetColor("_Color"), alpha));
             }
         }
         else if (obj.GetComponent<MeshRenderer>() != null && obj.GetComponent<MeshRenderer>().sharedMaterial)
         {
             if (obj.GetComponent<MeshRenderer>().sharedMaterial.HasProperty("_Color"))
             {
-                obj.GetComponent<MeshRenderer>().sharedMaterial.SetColor("_Color", ChangeColorAlpha(obj.GetComponent<MeshRenderer>().sharedMaterial.color, alpha));
+                obj.GetComponent<MeshRenderer>().material.SetColor("_Color", ChangeColorAlpha(obj.GetComponent<MeshRenderer>().material.color, alpha));
             }
         }
         else return false;

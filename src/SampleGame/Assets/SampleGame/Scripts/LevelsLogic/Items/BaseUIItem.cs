@@ -68,6 +68,7 @@ public class BaseUIItem : BaseItem, IFixEditor
     {
         base.RemoveLevelItemEvents();
         LeanTouch.OnFingerDown -= OnFingerDown;	
+        LeanTouch.OnFingerUp -= OnFingerUp;
 	}
 
     // Callback finger on item state

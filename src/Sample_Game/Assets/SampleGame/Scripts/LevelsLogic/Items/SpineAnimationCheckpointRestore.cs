@@ -29,7 +29,7 @@ public class SpineAnimationCheckpointRestore : MonoBehaviour {
     internal void Restore () {
 		foreach(var animationPair in animations)
         {
-            Debug.Log(animationPair.Key.gameObject.name + " "+ animationPair.Key.transform.parent.gameObject.name);
+            Debug.Log(animationPair.Key.gameObject.name + " "+ animationPair.Key.transform.parent?.gameObject.name);
             animationPair.Key.gameObject.SetActive(animationPair.Value.activeGameObject);
             if (animationPair.Value.activeGameObject)
             {
