@@ -127,6 +127,8 @@ public static class LeanTween
 
     static Color Lerp(Color a, Color b, float e) => new Color(a.r + (b.r - a.r) * e, a.g + (b.g - a.g) * e, a.b + (b.b - a.b) * e, a.a + (b.a - a.a) * e);
 
+    public static void cancel(GameObject gameObject) => tweens.RemoveAll(d => d.target == gameObject);
+
     public static LTDescr move(GameObject gameObject, Vector3 to, float time)
     {
         var t = gameObject.transform;

@@ -61,6 +61,7 @@ public class BobTests : Scene
         Frames(4);
         Assert.False(bob.isFlipped);
         Assert.True(bob.rigid_circle.isKinematic);
+        Assert.Equal(0f, bob.rigid_circle.angularVelocity);
         Assert.Equal(0f, bob.bob_animation.timeScale);
         Level.Instance.PauseLevel();
         LeanTouch.SimulateDown(0, p);
@@ -184,6 +185,22 @@ public class BobTests : Scene
         Assert.Equal(new[] { "ability jump True" }, log);
         Assert.Same(bob.GetComponent<JumpAbility>(), bob.abilityController.CurrentAbility);
         Assert.False(bob.isBlocked || bob.rigid_circle.isKinematic);
+    }
+
+    [Fact]
+    public void Bob_can_jump_again_once_landed_in_a_scene_without_a_level()
+    {
+        Physics2D.gravity = Vector2.zero;
+        var bob = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Characters/Bob")).GetComponent<BobController>();
+        bob.StartItem();
+        var jump = bob.GetComponent<JumpAbility>();
+        jump.CanUseAbility = true;
+        jump.UseAbility();
+        bob.rigid_circle.velocity = new Vector2(0, -1); // he falls, then lands
+        Frames(2);
+        bob.rigid_circle.velocity = Vector2.zero;
+        Frames(2);
+        Assert.True(jump.CanUseAbility);
     }
 
     [Fact]

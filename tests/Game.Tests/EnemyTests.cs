@@ -411,7 +411,7 @@ public class EnemyTests : Scene
         MoveBob(20);
         Frames(2);
         float top = 0;
-        for (int i = 0; i < 90; i++) { Frames(1); top = Math.Max(top, jumper.transform.position.y); }
+        for (int i = 0; i < 60; i++) { Frames(1); top = Math.Max(top, jumper.transform.position.y); }
         Assert.InRange(top, 0.8f, 1.1f);
         Assert.Equal(5, jumper.transform.position.x);
         MoveBob(5);
@@ -424,6 +424,23 @@ public class EnemyTests : Scene
         Continue();
         Assert.Equal(new Vector3(5, 0, 0), jumper.transform.position);
         Assert.Equal("jump", Anim(jumper.transform.Find("graphics").GetComponent<SkeletonAnimation>()));
+        Seconds(1.5f);
+        Assert.True(jumper.transform.position.y > 0.5f); // it hops again
+    }
+
+    [Fact]
+    public void Jumper2_hopping_as_the_level_is_restored_stands_at_its_place()
+    {
+        LevelCheckpointService.Instance.restoreType = LevelCheckpointService.RestoreType.All;
+        var jumper = Jumper2(5);
+        MoveBob(20);
+        Frames(2);
+        bob.FireBob();
+        Seconds(2.7f);
+        Assert.True(failed && Get<bool>(jumper, "jumping"));
+        LevelCheckpointService.Instance.Invoke("RestoreToCheckpoint", 0); // within a frame, as ContinuePlay's animation ends
+        Frames(3);
+        Assert.Equal(0, jumper.transform.position.y);
     }
 
     [Fact]
@@ -504,6 +521,7 @@ public class EnemyTests : Scene
     public void A_cannonball_frees_the_wasp_in_the_jar_which_bites_Bob()
     {
         var jar = Enemy<EnemyWaspInJar>(5);
+        jar.GetComponent<BaseLevelItem>().IsEvents = false; // a jar with no designer events: the level's fail doesn't reach it
         Spine(jar, "wasp", "attack", ("change_bob_fight", 0.3f), ("change_bob_bitten", 0.6f));
         Spine(jar, "jar");
         Child(jar, "physics", typeof(BoxCollider2D));
@@ -519,6 +537,14 @@ public class EnemyTests : Scene
         Seconds(3);
         Assert.True(failed);
         Continue();
+        Assert.Equal(new Vector3(5, 0, 0), jar.transform.Find("wasp").position);
+        failed = false; // Bob burns as the wasp flies out again: the continue puts it back at its jar
+        Shoot(3);
+        bob.FireBob();
+        Seconds(2.3f);
+        Assert.True(failed);
+        Continue();
+        Seconds(1);
         Assert.Equal(new Vector3(5, 0, 0), jar.transform.Find("wasp").position);
     }
 }

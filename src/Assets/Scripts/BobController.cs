@@ -232,6 +232,7 @@ public class BobController : BaseItem, IFixEditor
 
         isBlocked = false;
         isDead = false;
+        isFailed = false;
         isDisableBob = false;
         isStopped = true;
         StartFromSpawnPortal = false;
@@ -367,7 +368,8 @@ public class BobController : BaseItem, IFixEditor
         {
             UpdateMultiFingers();
 
-            rigid_circle.angularVelocity = Speed * forceMode * stopModificator * forceScale;
+            if (!IsLevelOnPause)
+                rigid_circle.angularVelocity = Speed * forceMode * stopModificator * forceScale;
         }
     }
 
@@ -852,6 +854,7 @@ public class BobController : BaseItem, IFixEditor
         }
 
         changeAnimState(anim);
+        bob_animation.state.Event -= OnAnimationEvent;
         bob_animation.state.Event += OnAnimationEvent;
         bob_animation.Skeleton.FlipX = isFlipped;
 

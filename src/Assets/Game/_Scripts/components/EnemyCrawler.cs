@@ -183,6 +183,8 @@ public class EnemyCrawler : BaseEnemy, ICheckpoint {
 				Stop();
 				changeAnimState(spineAnimation, "attack", false);
 				canNotChangeState = true;
+				spineAnimation.state.Complete -= HalfRotate;
+				spineAnimation.state.Complete -= FullRotate;
 				spineAnimation.state.Complete += AfterAttack;
 				break;
 			case CrawlState.AfterAttack:

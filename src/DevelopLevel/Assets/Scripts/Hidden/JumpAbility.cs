@@ -27,7 +27,7 @@ public class JumpAbility : Ability
 	{
 		while (bob.rigid_circle.velocity.y >= 0f)
 			yield return null;
-		while (bob.rigid_circle.velocity.y < -0.01f || Level.Instance.IsPauseLevel)
+		while (bob.rigid_circle.velocity.y < -0.01f || (Level.Instance != null && Level.Instance.IsPauseLevel))
 			yield return null;
 		ResetJump();
 		bob.changeAnimState(bob.isStopped ? BobController.AnimStates.in_sink_statics : BobController.AnimStates.go);

@@ -217,6 +217,7 @@ public class EnemyFrog : BaseEnemy, ICheckpoint
         isSleep = true;
 
         changeAnimState(graphic_topsheet, FrogAnimationState.frog_grabbed_bob_topsheet.ToString(), false);
+        graphic_topsheet.state.Event -= HandleAnimationStateEvent;
         graphic_topsheet.state.Event += HandleAnimationStateEvent;
 
         changeAnimState(graphic_under, FrogAnimationState.frog_grabbed_bob_under.ToString(), false);

@@ -79,6 +79,7 @@ public class EnemyGhost : BaseEnemy
 	{
 		yield return new WaitForSeconds(DelayMoving);
 
+		targetPoint = BobController.instance.GetPosition();
 		while (transform.position.x != targetPoint.x || transform.position.y != targetPoint.y)
 		{
 			transform.position = Vector3.MoveTowards(transform.position, targetPoint, Time.deltaTime * GhostSpeed);

@@ -35,6 +35,7 @@ public class EnemyJumper2 : BaseEnemy, ICheckpoint
 	Vector3 initPos;
 	private State state_s;
 	private bool activeGO_s;
+	private bool allowJump_s;
 
 	public override void configurateItem()
 	{
@@ -46,7 +47,7 @@ public class EnemyJumper2 : BaseEnemy, ICheckpoint
 
 		if (!startByTrigger)
 		{
-			Invoke(nameof(Init), pauseBeforeFirstJump);
+			Init();
 		}
 
 		initPos = transform.position;
@@ -219,7 +220,7 @@ public class EnemyJumper2 : BaseEnemy, ICheckpoint
 				SetAnimation(State.waiting);
 			}
 		}
-		else
+		else if (currentState != State.hitBob)
 		{
 			SetAnimation(State.sleep);
 		}
@@ -243,6 +244,7 @@ public class EnemyJumper2 : BaseEnemy, ICheckpoint
     {
 		activeGO_s = this.gameObject.activeSelf;
 		state_s = currentState;
+		allowJump_s = allowJump;
 
 		GetComponent<SpineAnimationCheckpointRestore>().Store();
 	}
@@ -261,7 +263,9 @@ public class EnemyJumper2 : BaseEnemy, ICheckpoint
 		SetAnimation(currentState);
 		rb.simulated = true;
 		rb.isKinematic = true;
+		StopAllCoroutines();
 		jumping = false;
+		allowJump = allowJump || allowJump_s;
 	 }
 
 	private void OnDestroy()

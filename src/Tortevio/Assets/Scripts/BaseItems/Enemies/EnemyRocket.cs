@@ -225,6 +225,7 @@ public class EnemyRocket : BaseEnemy
                     collider2D.transform.parent.GetComponent<BaseEnemy>().BulletHit();
                 }
         }
+        BulletHit();
     }
 
     void FindTarget(TurnMove turn)

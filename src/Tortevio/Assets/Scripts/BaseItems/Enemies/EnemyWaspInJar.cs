@@ -84,6 +84,7 @@ public class EnemyWaspInJar : BaseEnemy, ICheckpoint
         wasp.AnimationState.ClearTracks();
         wasp.AnimationState.SetAnimation(0, "attack", false);
         wasp.AnimationState.Complete += OnEndAttack;
+        wasp.AnimationState.Event -= OnEvent;
         wasp.AnimationState.Event += OnEvent;
     }
 
@@ -123,6 +124,9 @@ public class EnemyWaspInJar : BaseEnemy, ICheckpoint
 
     public void CheckpointRestore()
     {
+        StopAllCoroutines();
+        LeanTween.cancel(wasp.gameObject);
+        wasp.AnimationState.Complete -= OnWaspAway;
         wasp.transform.position = pos_s;
         wasp.GetComponent<MeshRenderer>().sortingLayerName = "Characters";
         GetComponent<SpineAnimationCheckpointRestore>().Restore();

@@ -31,6 +31,7 @@ public class ContinuePlay : MonoBehaviour
         bob.AnimationState.SetAnimation(0, "Bob_happy_for_game_over", false);
         bob.AnimationState.Complete += OnBobFlyAway;
 
+        bob.AnimationState.Event -= OnEvent;
         bob.AnimationState.Event += OnEvent;
         
         LeanTween.alphaCanvas(messagePanel.GetComponent<CanvasGroup>(), 0, 0.3f);
@@ -62,7 +63,7 @@ public class ContinuePlay : MonoBehaviour
             bobT.transform.position = Vector3.Lerp(start, end, t);
             yield return null;
         }
-        bob.transform.position = end;
+        bobT.transform.position = end;
         BobController.instance.bob_animation.timeScale = 1;
         BobController.instance.bob_animation.AnimationState.SetAnimation(0, "Bob_jump_from_cloud_to_land", false);
         BobController.instance.bob_animation.AnimationState.Complete += OnBobLanded;
