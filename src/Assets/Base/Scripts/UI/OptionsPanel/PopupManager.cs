@@ -6,7 +6,7 @@ public class PopupManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        LeanTween.addListener(1, ShowInfo);
+        LeanTween.addListener(GameEvent.SHOW_INFO_POPUP, ShowInfo);
     }
 
     void ShowInfo(LTEvent obj)
@@ -16,7 +16,7 @@ public class PopupManager : MonoBehaviour
 
     void OnDestroy()
     {
-        LeanTween.removeListener(1, ShowInfo);
+        LeanTween.removeListener(GameEvent.SHOW_INFO_POPUP, ShowInfo);
     }
 
     // Update is called once per frame
