@@ -32,8 +32,8 @@ public class GameSettings
     public static GameSettings LoadFromFile()
     {
         GameSettings _settings = new GameSettings();
-        var temp = Resources.Load<TextAsset>("game_settings/settings").text;
-        _settings = JsonUtility.FromJson<GameSettings>(temp);
+        var json = Resources.Load<TextAsset>("game_settings/settings").text;
+        _settings = JsonUtility.FromJson<GameSettings>(json);
         return _settings;
     }
 

@@ -20,11 +20,11 @@ public class DontDestroyGameItem : MonoBehaviour
         }
     }
 
-    protected void CloneItem(DontDestroyGameItem obj)
+    protected void CloneItem(DontDestroyGameItem source)
     {
-        if (obj.GetComponent<ItemTriggerCondition>() != null && GetComponent<ItemTriggerCondition>() != null)
+        if (source.GetComponent<ItemTriggerCondition>() != null && GetComponent<ItemTriggerCondition>() != null)
         {
-            GetComponent<ItemTriggerCondition>().conditionValue = obj.GetComponent<ItemTriggerCondition>().conditionValue;
+            GetComponent<ItemTriggerCondition>().conditionValue = source.GetComponent<ItemTriggerCondition>().conditionValue;
         }
     }
 }

@@ -206,9 +206,9 @@ public class VideoAdSimulator : MonoBehaviour
         bool isTutorialLevels = mapInfo.rootIndex == 0 && (mapInfo.trueIndex == 1 || mapInfo.trueIndex == 2);
         bool nextFreeRoam = mapInfo.rootIndex == 0 && mapInfo.trueIndex == 3;
         
-        bool time70 = timeFromLastAd > Consts.Instance.consts.timeBetweenInterstitial;
+        bool intervalPassed = timeFromLastAd > Consts.Instance.consts.timeBetweenInterstitial;
         if (firstInterstitialInSession)
-            time70 = true;
+            intervalPassed = true;
         
         bool showad = false;
         if (isTutorialLevels)
@@ -221,7 +221,7 @@ public class VideoAdSimulator : MonoBehaviour
         }
         else
         {
-            showad = ready && time70;
+            showad = ready && intervalPassed;
         }
         
         Debug.Log("Show Interstitial showAd " + showad + " IronSource.Agent.isInterstitialReady(): " + IronSource.Agent.isInterstitialReady() + " isSimplePressed:"+ isSimplePressed);
@@ -231,7 +231,7 @@ public class VideoAdSimulator : MonoBehaviour
             firstInterstitialInSession = false;
             if (nextFreeRoam)
                 ResetTimerInterstitial();
-            if (time70)
+            if (intervalPassed)
                 ResetTimerInterstitial();
             WaitingPanel.instance.Turn(true);
             IronSource.Agent.showInterstitial();

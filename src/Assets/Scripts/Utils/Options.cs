@@ -41,10 +41,10 @@ public static class Options {
     public static Action OnOptionsUpdate;
     public static void LoadData() {
         data = new OptionsData();
-        var soundsJsonStr = PlayerPrefs.GetString("Options");
-        if (string.IsNullOrEmpty(soundsJsonStr)) return;
-        Debug.Log(soundsJsonStr);
-        data = JsonUtility.FromJson<OptionsData>(soundsJsonStr);
+        var optionsJsonStr = PlayerPrefs.GetString("Options");
+        if (string.IsNullOrEmpty(optionsJsonStr)) return;
+        Debug.Log(optionsJsonStr);
+        data = JsonUtility.FromJson<OptionsData>(optionsJsonStr);
     }
 
     private static void SaveData() {

@@ -14,9 +14,9 @@ public class InfoPopup : BasePopup
     {
     }
 
-    internal void Show(int v, string data)
+    internal void Show(int delay, string data)
     {
         message.Term = data;
-        Show(v);
+        Show(delay);
     }
 }

@@ -9,9 +9,9 @@ public class PopupManager : MonoBehaviour
         LeanTween.addListener(GameEvent.SHOW_INFO_POPUP, ShowInfo);
     }
 
-    void ShowInfo(LTEvent obj)
+    void ShowInfo(LTEvent evt)
     {
-        infoPopup.Show(0, (string)obj.data);
+        infoPopup.Show(0, (string)evt.data);
     }
 
     void OnDestroy()
