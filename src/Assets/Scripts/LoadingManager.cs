@@ -27,7 +27,7 @@ public class LoadingManager : MonoBehaviour
 	public static LoadingManager Instance {
 		get {
             if (_instance == null) {
-                GameObject go = Instantiate(Resources.Load("Loading/LoadingPanel") as GameObject) as GameObject;
+                GameObject go = Instantiate(Resources.Load("Loading/LoadingPanel") as GameObject);
                 go.SetActive(true);
                 LoadingManager lm = go.GetComponent<LoadingManager>();
                 DontDestroyOnLoad(go);
