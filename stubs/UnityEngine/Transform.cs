@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         internal Vector3 lp, ls = Vector3.one;
         internal Quaternion lr = Quaternion.identity;
-        internal Transform up_;
+        internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get => lp; set => lp = value; }
@@ -18,16 +18,16 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => up_ == null ? lp : up_.TransformPoint(lp);
-            set => lp = up_ == null ? value : up_.InverseTransformPoint(value);
+            get => parentTransform == null ? lp : parentTransform.TransformPoint(lp);
+            set => lp = parentTransform == null ? value : parentTransform.InverseTransformPoint(value);
         }
         public Quaternion rotation
         {
-            get => up_ == null ? lr : up_.rotation * lr;
-            set => lr = up_ == null ? value : Quaternion.Inverse(up_.rotation) * value;
+            get => parentTransform == null ? lr : parentTransform.rotation * lr;
+            set => lr = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => up_ == null ? ls : Vector3.Scale(up_.lossyScale, ls);
+        public Vector3 lossyScale => parentTransform == null ? ls : Vector3.Scale(parentTransform.lossyScale, ls);
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
@@ -39,14 +39,14 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
         public void Rotate(Vector3 axis, float angle) => lr = lr * Quaternion.AngleAxis(angle, axis);
 
-        public Transform parent { get => up_; set => SetParent(value, true); }
-        public Transform root { get { var t = this; while (t.up_ != null) t = t.up_; return t; } }
+        public Transform parent { get => parentTransform; set => SetParent(value, true); }
+        public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (!p) p = null;
-            for (var a = p; a != null; a = a.up_)
+            for (var a = p; a != null; a = a.parentTransform)
                 if (a == this) { Debug.LogError("Can't make a transform a child of itself or of its children"); return; }
             Vector3 wp = position, ws = lossyScale; Quaternion wr = rotation;
             bool was = go.activeInHierarchy;
@@ -54,7 +54,7 @@ namespace UnityEngine
             if (worldPositionStays)
             {
                 position = wp; rotation = wr;
-                ls = up_ == null ? ws : Div(ws, up_.lossyScale);
+                ls = parentTransform == null ? ws : Div(ws, parentTransform.lossyScale);
             }
             if (p != null && go.sceneData != null && p.go.sceneData != null && p.go.sceneData != go.sceneData) Engine.SetScene(go, p.go.sceneData);
             Engine.ActiveChanged(go, was);
@@ -62,8 +62,8 @@ namespace UnityEngine
 
         internal void Link(Transform p)
         {
-            up_?.children.Remove(this);
-            up_ = p;
+            parentTransform?.children.Remove(this);
+            parentTransform = p;
             p?.children.Add(this);
         }
 
@@ -79,10 +79,10 @@ namespace UnityEngine
             var r = new RectTransform { go = go, awoken = awoken, live = live };
             r.CopyLocal(this);
             go.components[go.components.IndexOf(this)] = r;
-            if (up_ != null) { up_.children[up_.children.IndexOf(this)] = r; r.up_ = up_; }
-            foreach (var c in children) { c.up_ = r; r.children.Add(c); }
+            if (parentTransform != null) { parentTransform.children[parentTransform.children.IndexOf(this)] = r; r.parentTransform = parentTransform; }
+            foreach (var c in children) { c.parentTransform = r; r.children.Add(c); }
             children.Clear();
-            up_ = null;
+            parentTransform = null;
             destroyed = true;
             return r;
         }
@@ -104,7 +104,7 @@ namespace UnityEngine
             return t;
         }
 
-        List<Transform> Siblings => up_ != null ? up_.children : null;
+        List<Transform> Siblings => parentTransform != null ? parentTransform.children : null;
         public int GetSiblingIndex() => Siblings?.IndexOf(this) ?? Engine.RootIndex(go);
         public void SetSiblingIndex(int index)
         {
@@ -127,7 +127,7 @@ namespace UnityEngine
             get
             {
                 Vector2 size = sizeDelta;
-                if (up_ is RectTransform p) { var ps = p.rect; size += new Vector2((anchorMax.x - anchorMin.x) * ps.width, (anchorMax.y - anchorMin.y) * ps.height); }
+                if (parentTransform is RectTransform p) { var ps = p.rect; size += new Vector2((anchorMax.x - anchorMin.x) * ps.width, (anchorMax.y - anchorMin.y) * ps.height); }
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
         }
