@@ -84,7 +84,7 @@ namespace UnityEngine
             Vector3 ls = t.lossyScale;
             scale = new Vector2(Math.Abs(ls.x), Math.Abs(ls.y));
             angle = r.eulerAngles.z * Mathf.Deg2Rad;
-            return (Vector2)(t.position + r * new Vector3(offset.x * ls.x, offset.y * ls.y, 0));
+            return t.position + r * new Vector3(offset.x * ls.x, offset.y * ls.y, 0);
         }
     }
 
