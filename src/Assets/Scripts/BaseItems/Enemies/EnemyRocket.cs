@@ -70,13 +70,13 @@ public class EnemyRocket : BaseEnemy
 
     void UpdateIdle()
     {
-        RaycastHit2D[] hits1 = CheckRayCollision(-transform.right, LeftRayLenght);
-        RaycastHit2D[] hits2 = CheckRayCollision(transform.right, RightRayLenght);
-        if (hits1 != null)
+        RaycastHit2D[] leftHits = CheckRayCollision(-transform.right, LeftRayLenght);
+        RaycastHit2D[] rightHits = CheckRayCollision(transform.right, RightRayLenght);
+        if (leftHits != null)
         {
-            for (int i = 0; i < hits1.Length; i++)
+            for (int i = 0; i < leftHits.Length; i++)
             {
-                if (CollisionBob(hits1[i].collider))
+                if (CollisionBob(leftHits[i].collider))
                 {
                     FindTarget(TurnMove.Left);
                     return;
@@ -84,11 +84,11 @@ public class EnemyRocket : BaseEnemy
             }
         }
 
-        if (hits2 != null)
+        if (rightHits != null)
         {
-            for (int i = 0; i < hits2.Length; i++)
+            for (int i = 0; i < rightHits.Length; i++)
             {
-                if (CollisionBob(hits2[i].collider))
+                if (CollisionBob(rightHits[i].collider))
                 {
                     FindTarget(TurnMove.Right);
                     return;
