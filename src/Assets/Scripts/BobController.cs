@@ -1099,10 +1099,10 @@ public class BobController : BaseItem, IFixEditor
         bob_animation.state.Complete += new Spine.AnimationState.TrackEntryDelegate(EndOfJoy);
     }
 
-    private void EndOfJoy(Spine.TrackEntry obj)
+    private void EndOfJoy(Spine.TrackEntry trackEntry)
     {
         bob_animation.state.Complete -= new Spine.AnimationState.TrackEntryDelegate(EndOfJoy);
-        AfterUnstop(obj);
+        AfterUnstop(trackEntry);
     }
 
     #endregion CHEST JOY
