@@ -59,7 +59,7 @@ public class EnemyGhost : BaseEnemy
 		graphics.color = Color.green;
 		IsDisableTrigger = true;
 
-		StartCoroutine(ShowCrab());
+		StartCoroutine(DestroyAfterHide());
 	}
 
 	public void StartMoving()
@@ -68,7 +68,7 @@ public class EnemyGhost : BaseEnemy
 		StartCoroutine(MovingToBob());
 	}
 
-	IEnumerator ShowCrab()
+	IEnumerator DestroyAfterHide()
 	{
 		yield return new WaitForSeconds(TimeHide);
 
