@@ -48,7 +48,6 @@ public class BobSpawner : MonoBehaviour
         bob.transform.SetParent(transform.parent);
         bob.GetComponent<BobController>().isFlipped = isFlipX;
         bob.GetComponent<BaseItem>().StartItem();
-        BobController b = bob.GetComponent<BobController>();
-        b.ChangeBobSkin(skin.ToString());
+        bob.GetComponent<BobController>().ChangeBobSkin(skin.ToString());
     }
 }

@@ -33,8 +33,7 @@ public class EnemyWaspInJar : BaseEnemy, ICheckpoint
         }
 
         IsCrashJar = true;
-        var tr = wasp.transform;
-        wasp.Skeleton.FlipX = BobController.instance.transform.position.x < tr.position.x;
+        wasp.Skeleton.FlipX = BobController.instance.transform.position.x < wasp.transform.position.x;
         jar.AnimationState.SetAnimation(0, "destroy", false);
         wasp.AnimationState.SetAnimation(0, "fetch away", false);
         wasp.AnimationState.Complete += OnWaspAway;
