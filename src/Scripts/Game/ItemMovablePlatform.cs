@@ -189,7 +189,7 @@ public class ItemMovablePlatform : BaseItem
         rb.velocity = getVector;
 
         ChangeSpeed = rb.velocity;
-        yield return (object)Time.deltaTime;
+        yield return Time.deltaTime;
         if (Vector3.Distance(transform.position, NextPoint.point) <= 0.05f)
         {
           SlowMotion = 10;
@@ -228,7 +228,7 @@ public class ItemMovablePlatform : BaseItem
   public virtual void Stop()
   {
     StopAllCoroutines();
-    transform.Find("physics").GetComponentInParent<Rigidbody2D>().velocity = (Vector2)Vector3.zero;
+    transform.Find("physics").GetComponentInParent<Rigidbody2D>().velocity = Vector3.zero;
   }
 
   protected List<T> Reverse<T>(List<T> list)

@@ -106,12 +106,12 @@ public class ItemTiledDoor : BaseItem {
         int signX = posColliderClose.x <= posColliderOpen.x ? 1 : -1;
         int signY = posColliderClose.y >= posColliderOpen.y ? 1 : -1;
 
-        speedPosCollider = new Vector3((float)signX  * (posColliderOpen.x - posColliderClose.x) / completeTime , (float)signY * (posColliderOpen.y - posColliderClose.y) / completeTime);
+        speedPosCollider = new Vector3(signX  * (posColliderOpen.x - posColliderClose.x) / completeTime , signY * (posColliderOpen.y - posColliderClose.y) / completeTime);
 
         signX = sizeColliderClose.x >= sizeColliderOpen.x ? 1 : -1;
         signY = (sizeColliderClose.y >= sizeColliderOpen.y) ? 1 : -1;
 
-        speedSizeCollider = new Vector3((float)signX * (sizeColliderClose.x - sizeColliderOpen.x) / completeTime, (float)signY * (sizeColliderClose.y - sizeColliderOpen.y) / completeTime);
+        speedSizeCollider = new Vector3(signX * (sizeColliderClose.x - sizeColliderOpen.x) / completeTime, signY * (sizeColliderClose.y - sizeColliderOpen.y) / completeTime);
 
         openCoroutineDoor = StartCoroutine(MoveDoorToOpen());
 		isOpened = true;
@@ -132,12 +132,12 @@ public class ItemTiledDoor : BaseItem {
         int signX = (posColliderClose.x >= posColliderOpen.x) ? 1 : -1;
         int signY = (posColliderClose.y <= posColliderOpen.y) ? 1 : -1;
 
-        speedPosCollider = new Vector3((float)signX * (posColliderOpen.x - posColliderClose.x) / completeTime, (float)signY * (posColliderOpen.y - posColliderClose.y) / completeTime);
+        speedPosCollider = new Vector3(signX * (posColliderOpen.x - posColliderClose.x) / completeTime, signY * (posColliderOpen.y - posColliderClose.y) / completeTime);
 
         signX = (sizeColliderClose.x >= sizeColliderOpen.x) ? -1 : 1;
         signY = (sizeColliderClose.y >= sizeColliderOpen.y) ? -1 : 1;
 
-        speedSizeCollider = new Vector3((float)signX * (sizeColliderClose.x - sizeColliderOpen.x) / completeTime, (float)signY * (sizeColliderClose.y - sizeColliderOpen.y) / completeTime);
+        speedSizeCollider = new Vector3(signX * (sizeColliderClose.x - sizeColliderOpen.x) / completeTime, signY * (sizeColliderClose.y - sizeColliderOpen.y) / completeTime);
 
         closeCoroutineDoor = StartCoroutine(MoveDoorToClose());
         isOpened = false;

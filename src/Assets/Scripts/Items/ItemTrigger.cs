@@ -19,7 +19,7 @@ public class ItemTrigger : BaseItem, ICheckpoint {
 		base.configurateItem();
 		
 		if(transform.Find("physics") != null)
-			triggerExt = transform.Find("physics").GetComponent<TriggerExtension>() as TriggerExtension;
+			triggerExt = transform.Find("physics").GetComponent<TriggerExtension>();
 
         LevelCheckpointService.Instance.onRestore += CheckpointRestore;
         LevelCheckpointService.Instance.onSave += CheckpointSave;

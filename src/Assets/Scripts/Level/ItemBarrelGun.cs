@@ -153,7 +153,7 @@ public class ItemBarrelGun : BaseItem
 		{
 			return;
 		}
-		base.transform.Rotate(new Vector3(0f, 0f, Time.deltaTime * this.Speed * (float)this.RotationSide * this.speed_multiply));
+		base.transform.Rotate(new Vector3(0f, 0f, Time.deltaTime * this.Speed * this.RotationSide * this.speed_multiply));
 		float num = Quaternion.Angle(Quaternion.Euler(Vector3.zero), base.transform.rotation);
 		if (this.LeftAngle > 0f && this.LeftAngle < 91f && this.RightAngle < 0f && (180f - Mathf.Abs(this.LeftAngle) + (180f - Mathf.Abs(this.RightAngle)) > 90f))
 		{

@@ -67,7 +67,7 @@ public class ItemLever : BaseItem, IFixEditor
         TouchCollider = transform.Find("touch").GetComponent<BoxCollider2D>();
     
 
-        currentZAngel =(int)Side == 0 ? LEVER_ANGLE : - LEVER_ANGLE;
+        currentZAngel =Side == SideType.Right ? LEVER_ANGLE : - LEVER_ANGLE;
     }
 
 
@@ -106,7 +106,7 @@ public class ItemLever : BaseItem, IFixEditor
     {
         if (animated)
         {
-            int angle = (int)Side == 0 ? LEVER_ANGLE : - LEVER_ANGLE;
+            int angle = Side == SideType.Right ? LEVER_ANGLE : - LEVER_ANGLE;
             currentZAngel = Mathf.MoveTowards(
                 currentZAngel,
                 angle,
@@ -142,7 +142,7 @@ public class ItemLever : BaseItem, IFixEditor
         {
             Side = SideType.Right;
         }
-        else if ((int)Side == 0)
+        else if (Side == SideType.Right)
         {
             Side = SideType.Left;
         }
