@@ -15,7 +15,7 @@ public class ItemMovablePlatform : BaseItem
   public Collider2D TouchCollider;
 
   [TooltipAttribute("This stores the layers we want the raycast/overlap to hit (make sure this GameObject's layer is included!)")]
-  public LayerMask LayerTouch = ((LayerMask)(-5));
+  public LayerMask LayerTouch = Physics2D.DefaultRaycastLayers;
   [HideInInspector]
   public int CurrentPoint;
 

@@ -154,11 +154,11 @@ public class ItemLever : BaseItem, IFixEditor
     {
         if (sideType == SideType.Left)
         {
-            lever.transform.localRotation = Quaternion.Euler(0, 0, -35);
+            lever.transform.localRotation = Quaternion.Euler(0, 0, -LEVER_ANGLE);
         }
         else
         {
-            lever.transform.localRotation = Quaternion.Euler(0, 0, 35);
+            lever.transform.localRotation = Quaternion.Euler(0, 0, LEVER_ANGLE);
         }
     }
     public void EditorFix()

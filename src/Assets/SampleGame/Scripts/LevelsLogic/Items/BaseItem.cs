@@ -17,7 +17,7 @@ public class BaseItem : MonoBehaviour
 
     // A layer mask to specify which layers we'll be hitting (this just speeds things up, and prevents us from hitting stuff we don't want to, such as shadows)
     [Tooltip("This stores the layers we want the raycast/overlap to hit (make sure this GameObject's layer is included!)")]
-    public LayerMask LayerMask = -5;
+    public LayerMask LayerMask = Physics2D.DefaultRaycastLayers;
     protected bool ForceUpdateTrigger;
     
     protected Dictionary<Spine.Unity.SkeletonAnimation, float> savedTimeScales = new Dictionary<Spine.Unity.SkeletonAnimation, float>();
