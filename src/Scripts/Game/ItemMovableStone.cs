@@ -58,12 +58,12 @@ public class ItemMovableStone : ItemMovablePlatform
   void changeAnimState(Spine.Unity.SkeletonAnimation animation, string newState, bool loop)
   {
     animation.ClearState();
-    int num = animation.state.Tracks.Count - 1;
-    if (num < 0)
+    int trackIndex = animation.state.Tracks.Count - 1;
+    if (trackIndex < 0)
     {
-      num = 0;
+      trackIndex = 0;
     }
-    animation.state.SetAnimation(num, newState.ToString(), loop);
+    animation.state.SetAnimation(trackIndex, newState.ToString(), loop);
     animation.Update(0f);
   }
 

@@ -77,9 +77,9 @@ public class ItemBarrelGun : BaseItem
 
 	private float GetAngle(Quaternion a, Quaternion b)
 	{
-		float num = Quaternion.Angle(a, b);
-		print(num);
-		return num;
+		float angle = Quaternion.Angle(a, b);
+		print(angle);
+		return angle;
 	}
 
 	private void SetDisableTarget()
@@ -117,9 +117,9 @@ public class ItemBarrelGun : BaseItem
 		}
 		if (this.GetOverlap(finger, this.touchCollider, this.LayerMask))
 		{
-			Vector3 normalized = (this.aimTransform.position - base.transform.position).normalized;
+			Vector3 direction = (this.aimTransform.position - base.transform.position).normalized;
 			this.SetEnableTarget();
-			BobController.instance.rigid_circle.AddForce(normalized * this.Force * this.force_multiply);
+			BobController.instance.rigid_circle.AddForce(direction * this.Force * this.force_multiply);
 			this.CompleteTimer += this.ItemBarrelGun_CompleteTimer;
 			this.CanTimer = true;
 			this.CanRotate = false;
@@ -154,15 +154,15 @@ public class ItemBarrelGun : BaseItem
 			return;
 		}
 		base.transform.Rotate(new Vector3(0f, 0f, Time.deltaTime * this.Speed * this.RotationSide * this.speed_multiply));
-		float num = Quaternion.Angle(Quaternion.Euler(Vector3.zero), base.transform.rotation);
+		float angle = Quaternion.Angle(Quaternion.Euler(Vector3.zero), base.transform.rotation);
 		if (this.LeftAngle > 0f && this.LeftAngle < 91f && this.RightAngle < 0f && (180f - Mathf.Abs(this.LeftAngle) + (180f - Mathf.Abs(this.RightAngle)) > 90f))
 		{
-			if (this.RotateTo == ItemBarrelGun.RotateToType.Right && num > Mathf.Abs(this.RightAngle) && (this.RightAngle < 0f && base.transform.rotation.z < 0f))
+			if (this.RotateTo == ItemBarrelGun.RotateToType.Right && angle > Mathf.Abs(this.RightAngle) && (this.RightAngle < 0f && base.transform.rotation.z < 0f))
 			{
 				print("CHANGE TO LEFT [><]");
 				this.ToLeft();
 			}
-			else if (this.RotateTo == ItemBarrelGun.RotateToType.Left && num > Mathf.Abs(this.LeftAngle) && (this.LeftAngle > 0f && base.transform.rotation.z > 0f))
+			else if (this.RotateTo == ItemBarrelGun.RotateToType.Left && angle > Mathf.Abs(this.LeftAngle) && (this.LeftAngle > 0f && base.transform.rotation.z > 0f))
 			{
 				print("CHANGE TO RIGHT [><]");
 				this.ToRight();
@@ -170,12 +170,12 @@ public class ItemBarrelGun : BaseItem
 		}
 		else if (this.LeftAngle > 0f && this.RightAngle > 0f)
 		{
-			if (this.RotateTo == ItemBarrelGun.RotateToType.Left && num >= this.LeftAngle)
+			if (this.RotateTo == ItemBarrelGun.RotateToType.Left && angle >= this.LeftAngle)
 			{
 				print("CHANGE TO RIGHT [>]");
 				this.ToRight();
 			}
-			else if (this.RotateTo == ItemBarrelGun.RotateToType.Right && num <= this.RightAngle)
+			else if (this.RotateTo == ItemBarrelGun.RotateToType.Right && angle <= this.RightAngle)
 			{
 				print("CHANGE TO LEFT [>]");
 				this.ToLeft();
@@ -183,12 +183,12 @@ public class ItemBarrelGun : BaseItem
 		}
 		else if (this.LeftAngle < 0f && this.RightAngle < 0f)
 		{
-			if (this.RotateTo == ItemBarrelGun.RotateToType.Left && -num >= this.LeftAngle)
+			if (this.RotateTo == ItemBarrelGun.RotateToType.Left && -angle >= this.LeftAngle)
 			{
 				print("CHANGE TO RIGHT [>]");
 				this.ToRight();
 			}
-			else if (this.RotateTo == ItemBarrelGun.RotateToType.Right && -num <= this.RightAngle)
+			else if (this.RotateTo == ItemBarrelGun.RotateToType.Right && -angle <= this.RightAngle)
 			{
 				print("CHANGE TO LEFT [>]");
 				this.ToLeft();

@@ -124,11 +124,11 @@ public class ItemBullet : BaseItem
 		this.PlaySound("Bullet_Explosion");
 		this.rigid.velocity = Vector2.zero;
 		this.bulletCollider.enabled = false;
-		SkeletonAnimation component = base.GetComponent<SkeletonAnimation>();
-		if (component != null)
+		SkeletonAnimation skeletonAnimation = base.GetComponent<SkeletonAnimation>();
+		if (skeletonAnimation != null)
 		{
-			this.SetNewSpineAnimation(component, "destroy");
-			component.state.Complete += this.State_Complete;
+			this.SetNewSpineAnimation(skeletonAnimation, "destroy");
+			skeletonAnimation.state.Complete += this.State_Complete;
 		}
 	}
 
@@ -142,11 +142,11 @@ public class ItemBullet : BaseItem
 
 	private void State_Complete(TrackEntry trackEntry)
 	{
-		SkeletonAnimation component = base.GetComponent<SkeletonAnimation>();
-		component.state.Complete -= this.State_Complete;
+		SkeletonAnimation skeletonAnimation = base.GetComponent<SkeletonAnimation>();
+		skeletonAnimation.state.Complete -= this.State_Complete;
 		this.HideBullet();
 		this.bulletCollider.enabled = true;
-		this.SetNewSpineAnimation(component, "fly");
+		this.SetNewSpineAnimation(skeletonAnimation, "fly");
 	}
 
 	private void Instance_OnLevelPauseEvent(object sender, LevelPauseEventArgs e)

@@ -60,10 +60,10 @@ public class ItemButterfly : BaseItem
 
 	private void StartFlyProcess()
 	{
-		int num = UnityEngine.Random.Range(0, 6);
-		string text = "fly" + ((num != 0) ? num.ToString() : "");
-		Debug.Log("Animation: " + text);
-		this._animation.AnimationState.SetAnimation(0, text, false);
+		int variant = UnityEngine.Random.Range(0, 6);
+		string animationName = "fly" + ((variant != 0) ? variant.ToString() : "");
+		Debug.Log("Animation: " + animationName);
+		this._animation.AnimationState.SetAnimation(0, animationName, false);
 		this._animation.AnimationState.Complete += this.OnFlyAway;
 	}
 
