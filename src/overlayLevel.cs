@@ -27,11 +27,11 @@ public class overlayLevel : MonoBehaviour {
 
 	public void HideOverlay() {
 		GetComponentInParent<PauseUIAnimation>().HidePauseUI(() => {
-            LevelUIAnimation lua1 = GetComponentInParent<LevelUIAnimation>();
+            LevelUIAnimation levelUIAnimation = GetComponentInParent<LevelUIAnimation>();
             UI_Level ui = GetComponentInParent<UI_Level>();
             ui.UI_Buttons.SetActive(true);
             gameObject.SetActive(false);
-            lua1.ShowLevelUI( ( ) => {
+            levelUIAnimation.ShowLevelUI( ( ) => {
                 Level.Instance.PauseLevel(); } );
         });
 	}

@@ -28,13 +28,13 @@ public class ItemExitDoor : BaseItem
             bob.StopMoving();
             bob.TurnPhysics(false);
             bob.TurnAllColliders(false);
-            Vector3 tmp = transform.position;
-            tmp.z = 3;
-            tmp.y += 0.2f;
-            tmp.x += bob.isFlipped ? -1 : 1;
+            Vector3 target = transform.position;
+            target.z = 3;
+            target.y += 0.2f;
+            target.x += bob.isFlipped ? -1 : 1;
             TransformUtil.setZ(BobController.instance.transform, 3);
 
-            LeanTween.move(bob.gameObject, tmp, 2f);
+            LeanTween.move(bob.gameObject, target, 2f);
             LeanTween.scale(bob.gameObject, Vector3.zero, 2f).setDelay(0.5f);
 
             graphics.AnimationState.SetAnimation(0, "finish_work_under_bob", false);

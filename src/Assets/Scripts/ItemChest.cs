@@ -78,9 +78,9 @@ public class ItemChest : BaseItem
             {
                 GameObject obj = transform.Find("coins").Find("coin" + i).gameObject;
 
-                SpriteRenderer or = obj.GetComponent<SpriteRenderer>();
-                or.sortingLayerName = "UI";
-                or.sortingOrder = 10000;
+                SpriteRenderer spriteRenderer = obj.GetComponent<SpriteRenderer>();
+                spriteRenderer.sortingLayerName = "UI";
+                spriteRenderer.sortingOrder = 10000;
 
                 LeanTween.move(obj, positionPoint, duration).setOnStart(()=> 
                 {

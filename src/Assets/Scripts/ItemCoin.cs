@@ -274,10 +274,10 @@ public class ItemCoin : BaseItem, IFixEditor
 
         string skin = mainColor.ToString();
 
-        SkeletonAnimation sh = graphicsOver.GetComponent<SkeletonAnimation>();
+        SkeletonAnimation skeletonAnimation = graphicsOver.GetComponent<SkeletonAnimation>();
 
-        sh.initialSkinName = skin;
-        sh.Skeleton.SetSkin(skin);
+        skeletonAnimation.initialSkinName = skin;
+        skeletonAnimation.Skeleton.SetSkin(skin);
     }
 
     public void ShowColor(bool turn)

@@ -166,21 +166,21 @@ public class Firefly : BaseItem
 		myPos.y = (pos.y > 0 ? -(sSize.y +2) : (sSize.y + 2));
 		transform.position = myPos;
 
-		var _s = pos.x > transform.position.x ? 1 : -1;
-		transform.localScale = new Vector3(_s, 1, 1);
+		var direction = pos.x > transform.position.x ? 1 : -1;
+		transform.localScale = new Vector3(direction, 1, 1);
 
 		Vector3 _pos;
 
 		bearmAngle = 0;
 		float dist = 1.3f;
-		_pos = new Vector3(pos.x - dist * _s, pos.y);
+		_pos = new Vector3(pos.x - dist * direction, pos.y);
 
 		if (_pos.y < 0 && _pos.y < -sSize.y + dist)
 		{
 			bearmAngle = -45;
 			_beamAnimation.transform.parent.localRotation = Quaternion.Euler(0, 0, bearmAngle);
 
-			float dx = Mathf.Cos(0.7853981634f) * dist * -_s;
+			float dx = Mathf.Cos(0.7853981634f) * dist * -direction;
 			float dy = Mathf.Sin(0.7853981634f) * dist;
 			_pos = pos + new Vector3(dx, dy);
 		}
@@ -191,7 +191,7 @@ public class Firefly : BaseItem
 			bearmAngle = 45f;
 			_beamAnimation.transform.parent.localRotation = Quaternion.Euler(0, 0, bearmAngle);
 
-			float dx = Mathf.Cos(0.7853981634f) * dist * _s;
+			float dx = Mathf.Cos(0.7853981634f) * dist * direction;
 			float dy = Mathf.Sin(0.7853981634f) * dist;
 			_pos = pos - new Vector3(dx, dy);
 		}

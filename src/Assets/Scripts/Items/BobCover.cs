@@ -91,8 +91,8 @@ public class BobCover : BaseItem, ICheckpoint {
 
     private IEnumerator MoveCoverToBob()
     {
-        int digit = (int)Mathf.Abs(transform.position.x - BobController.instance.transform.position.x);
-        Vector3 offset = new Vector3(0.05f * digit, -0.1f);
+        int distance = (int)Mathf.Abs(transform.position.x - BobController.instance.transform.position.x);
+        Vector3 offset = new Vector3(0.05f * distance, -0.1f);
         float time = 0.6661025f;
         Vector3 start = transform.position;
         Vector3 pos;

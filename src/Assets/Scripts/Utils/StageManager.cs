@@ -100,8 +100,8 @@ public class StageManager {
     }
     private void FixEditor () {
         foreach (var coll in UnityEngine.Object.FindObjectsOfType<BaseLevelItem>()) {
-            var dInt = coll.GetComponent<IFixEditor> ();
-            if (dInt != null) dInt.EditorFix();
+            var fixable = coll.GetComponent<IFixEditor> ();
+            if (fixable != null) fixable.EditorFix();
         }
     }
 
@@ -132,20 +132,20 @@ public class StageManager {
     private void SetAlreadyFound () {
         int _idx = LevelSaveManager.GetLevelDataIndex(currentMapInfo.trueIndex, currentMapInfo.rootIndex, true);
 
-        var has = LevelSaveManager.levelsData[_idx];
-        currentLevelData = has;
+        var levelData = LevelSaveManager.levelsData[_idx];
+        currentLevelData = levelData;
 
         if (currentGameMode == GameMode.DEFAULT) {
             currentCoin = 0;
             alreadyFoundCoins = new List<ItemCoin.CoinColor>();
             alreadyFoundCoins2 = new List<ItemCoin.CoinColor>();
 
-            if (has.foundCoins != null) {
-                alreadyFoundCoins.AddRange(has.foundCoins);
-                alreadyFoundCoins2.AddRange(has.foundCoins);
+            if (levelData.foundCoins != null) {
+                alreadyFoundCoins.AddRange(levelData.foundCoins);
+                alreadyFoundCoins2.AddRange(levelData.foundCoins);
             }
             SetNotRemovedCoins();
-            alreadyFoundChest = has.foundChest;
+            alreadyFoundChest = levelData.foundChest;
             return;
         }
         if (currentGameMode == GameMode.TIME) {

@@ -99,11 +99,11 @@ public class ItemMirror2 : BaseItem, IFixEditor
         {
             int targetAngle = initRotateAngle;
             Quaternion current = rotatedBase.rotation;
-            Quaternion ret90 = Quaternion.Euler(0, 0, initRotateAngle);
+            Quaternion initRotation = Quaternion.Euler(0, 0, initRotateAngle);
 
             if (initRotateAngle != targetRotateAngle)
             {
-                float delta = Quaternion.Angle(current, ret90);
+                float delta = Quaternion.Angle(current, initRotation);
                 if (delta < 1f)
                     targetAngle = targetRotateAngle;
             }
