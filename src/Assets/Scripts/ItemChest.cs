@@ -23,7 +23,7 @@ public class ItemChest : BaseItem
 
     public override void OnAwakeItem()
     {
-        StageManager.GetInstance().OnInit = StageManager.GetInstance().OnInit + SetAlreadyFound;
+        StageManager.GetInstance().OnInit += SetAlreadyFound;
     }
 
     void SetAlreadyFound()

@@ -45,10 +45,7 @@ public class ItemBonusKey : BaseItem
 			}
 			catch (Exception ex)
 			{
-				Debug.LogFormat("UI BONUS KEY NOT FOUND {0}", new object[]
-				{
-					ex.Message
-				});
+				Debug.LogFormat("UI BONUS KEY NOT FOUND {0}", ex.Message);
 			}
 			Level.Instance.Bonuses.FoundKey = true;
 			foreach (Transform child in base.transform) child.gameObject.SetActive(false);

@@ -60,9 +60,7 @@ public class ItemMirror2 : BaseItem, IFixEditor
     }
     public Vector2 GetVector(Vector2 velocity)
     {
-        Vector2 vel = new Vector2(velocity.x, velocity.y);
-
-        return GetAngleVector(vel);
+        return GetAngleVector(velocity);
     }
     Vector2 GetAngleVector(Vector2 velocity)
     {
