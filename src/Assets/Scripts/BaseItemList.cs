@@ -13,11 +13,11 @@ public class BaseItemList : BaseItem
 
         if (list != null)
         {
-            foreach (var bI in list)
+            foreach (var item in list)
             {
-                if (bI && bI != this)
+                if (item && item != this)
                 {
-                    bI.DoAwake();
+                    item.DoAwake();
                 }
             }
         }
@@ -55,15 +55,15 @@ public class BaseItemList : BaseItem
         {
             if (tr)
             {
-                BaseItem[] bIs = tr.GetComponents<BaseItem>();
+                BaseItem[] items = tr.GetComponents<BaseItem>();
 
                 if (list != null)
                 {
-                    foreach (var bI in bIs)
+                    foreach (var item in items)
                     {
-                        if (bI)
+                        if (item)
                         {
-                            list.Add(bI);
+                            list.Add(item);
                         }
                     }
                 }

@@ -158,7 +158,7 @@ public class ItemCoin : BaseItem, IFixEditor
         if(transform.Find("ps"))
         transform.Find("ps").gameObject.SetActive(true);
 
-        float s = transform.transform.position.y > 2 ? -1 : 1;
+        float direction = transform.transform.position.y > 2 ? -1 : 1;
 
         bool jumping = true;
 
@@ -166,11 +166,11 @@ public class ItemCoin : BaseItem, IFixEditor
 
         if(flyingControl)
         {
-            s = System.Math.Sign(flyDir.y);
+            direction = System.Math.Sign(flyDir.y);
             mult = flyMult;
         }
 
-        LeanTween.move(transform.transform.gameObject, transform.transform.position + Vector3.up * mult * s, 0.25f).setEase(LeanTweenType.easeOutCubic).setOnComplete(() =>
+        LeanTween.move(transform.transform.gameObject, transform.transform.position + Vector3.up * mult * direction, 0.25f).setEase(LeanTweenType.easeOutCubic).setOnComplete(() =>
         {
             jumping = false;
             return;
@@ -193,7 +193,7 @@ public class ItemCoin : BaseItem, IFixEditor
         while (t <= 1)
         {
             float coef = Mathf.Sin(t * Mathf.PI) * 2;
-            Vector3 half = Vector3.up * mult * s * coef;
+            Vector3 half = Vector3.up * mult * direction * coef;
 
             transform.position = EasingTools.EaseVector(start, end, t, EasingFunction.Ease.EaseInSine) + half;
             gtrans.Rotate(Vector3.forward, Time.deltaTime * 500);
