@@ -447,10 +447,10 @@ public class UI_LevelComplete : MonoBehaviour {
     private void RewardButton(Transform button)
     {
         var rewardText = button.Find("container/reward");
-        var imageShkurka = button.Find("container/coinPic");
+        var coinImage = button.Find("container/coinPic");
 
         rewardText.SetParent(transform, true);
-        imageShkurka.SetParent(transform, true);
+        coinImage.SetParent(transform, true);
 
         LeanTween.scale(panel, Vector3.one * 0f, 0.25f);
         LeanTween.alphaCanvas(panel.GetComponent<CanvasGroup>(), 0, 0.25f);
@@ -464,10 +464,10 @@ public class UI_LevelComplete : MonoBehaviour {
         
         LeanTween.value(rewardText.gameObject, rewardText.GetComponent<RectTransform>().pivot.x, 0.5f, durationScale).setOnUpdate(onPivotUpdate).setOnUpdateParam(rewardText);
 
-        var fc = imageShkurka.Find("coinsSender").GetComponent<FlyingCoins2>();
-        LeanTween.scale(fc.gameObject, Vector3.one * 2f, durationScale).setEaseOutBack();
+        var coinsSender = coinImage.Find("coinsSender").GetComponent<FlyingCoins2>();
+        LeanTween.scale(coinsSender.gameObject, Vector3.one * 2f, durationScale).setEaseOutBack();
 
-        LeanTween.move(imageShkurka.gameObject, panel.transform.position + Vector3.up * 0.5f, durationScale)
+        LeanTween.move(coinImage.gameObject, panel.transform.position + Vector3.up * 0.5f, durationScale)
             .setOnComplete(() =>
             {
 
@@ -475,8 +475,8 @@ public class UI_LevelComplete : MonoBehaviour {
                 .setOnComplete(() =>
                 {
 
-                    fc.Init(rewardCoins, coinsReceiver, 0.5f);
-                    fc.onComplete += OnCoinsInWallet;
+                    coinsSender.Init(rewardCoins, coinsReceiver, 0.5f);
+                    coinsSender.onComplete += OnCoinsInWallet;
 
                     LeanTween.value(0f, 1f, 0.25f)
                    .setOnComplete(() =>
@@ -488,31 +488,31 @@ public class UI_LevelComplete : MonoBehaviour {
             });
     }
 
-    protected void onPivotUpdate(float pivotX, object obj)
+    protected void onPivotUpdate(float pivotX, object target)
     {
-        if (obj is RectTransform)
+        if (target is RectTransform)
         {
-            ((RectTransform)obj).pivot = new Vector2(pivotX, ((RectTransform)obj).pivot.y);
+            ((RectTransform)target).pivot = new Vector2(pivotX, ((RectTransform)target).pivot.y);
         }
     }
 
-    private IEnumerator ScaleFont(Text ft, int value, float time)
+    private IEnumerator ScaleFont(Text text, int value, float time)
     {
-        ft.horizontalOverflow = HorizontalWrapMode.Overflow;
-        ft.resizeTextForBestFit = false;
+        text.horizontalOverflow = HorizontalWrapMode.Overflow;
+        text.resizeTextForBestFit = false;
 
-        var startSize = ft.fontSize;
+        var startSize = text.fontSize;
         var timer = 0f;
 
         while (timer <= 1f)
         {
-            ft.fontSize = Mathf.RoundToInt(Mathf.Lerp(startSize, value, timer));
+            text.fontSize = Mathf.RoundToInt(Mathf.Lerp(startSize, value, timer));
             yield return null;
 
             timer += Time.deltaTime / time;
         }
 
-        ft.fontSize = value;
+        text.fontSize = value;
     }
 
     private void OnCoinsInWallet()
