@@ -44,7 +44,7 @@ public class ShopUIAnimation : UIAnimationBase
 
     public State currentState;
     public bool process;
-    bool process2;
+    bool innerProcess;
 
     public void SwitchToMoney()
     {
@@ -75,12 +75,12 @@ public class ShopUIAnimation : UIAnimationBase
         Transform cardsRootFrom = state == State.hearts ? moneyCardsRoot : heartsCardsRoot;
         Transform cardsRootTo = state == State.hearts ? heartsCardsRoot : moneyCardsRoot; ;
 
-        Color black = new Color(0.5f, 0.3f, 0.2f);
+        Color shade = new Color(0.5f, 0.3f, 0.2f);
         for (int i = 0; i < cardsRootTo.childCount; i++)
         {
             EasingAnimator.Instance.AlphaAnimUI(cardsRootTo.GetChild(i).GetComponent<CanvasGroup>(), 1, 1, 0, EasingFunction.Ease.Linear, 0);
             cardsRootTo.GetChild(i).localScale = new Vector3(0, 1f, 1f);
-            LeanTween.color(cardsRootTo.GetChild(i).GetComponent<RectTransform>(), black, 0.1f);
+            LeanTween.color(cardsRootTo.GetChild(i).GetComponent<RectTransform>(), shade, 0.1f);
         }
 
         ShowNoAdsButton(state);
@@ -100,16 +100,16 @@ public class ShopUIAnimation : UIAnimationBase
         float nextCardRotatePause = 0.05f * k_timeSwitch;
         for (int i = cardsRootFrom.childCount - 1; i >= 0; i--)
         {
-            int temp = i;
-            LeanTween.color(cardsRootFrom.GetChild(i).GetComponent<RectTransform>(), black, cardRotateHalfTime);
+            int cardIndex = i;
+            LeanTween.color(cardsRootFrom.GetChild(i).GetComponent<RectTransform>(), shade, cardRotateHalfTime);
             LeanTween.scaleX(cardsRootFrom.GetChild(i).gameObject, 0, cardRotateHalfTime).setOnComplete(() =>
             {
-                LeanTween.color(cardsRootTo.GetChild(temp).GetComponent<RectTransform>(), Color.white, cardRotateHalfTime);
-                LeanTween.scaleX(cardsRootTo.GetChild(temp).gameObject, 1, cardRotateHalfTime);
+                LeanTween.color(cardsRootTo.GetChild(cardIndex).GetComponent<RectTransform>(), Color.white, cardRotateHalfTime);
+                LeanTween.scaleX(cardsRootTo.GetChild(cardIndex).gameObject, 1, cardRotateHalfTime);
             });
             yield return new WaitForSeconds(nextCardRotatePause);
         }
-        while (process2)
+        while (innerProcess)
             yield return null;
 
         yield return new WaitForSeconds(cardRotateHalfTime);
@@ -134,14 +134,14 @@ public class ShopUIAnimation : UIAnimationBase
 
     IEnumerator SwitchButtons(State state)
     {
-        process2 = true;
+        innerProcess = true;
         var nextButton = state == State.hearts ? heartsButton : moneyButton;
         var prevButton = state == State.hearts ? moneyButton : heartsButton;
         prevButton.position = buttonEndPos.position;
         LeanTween.moveX(prevButton.gameObject, buttonStartPos.position.x, 0.75f * k_timeSwitch).setEaseInOutBack();
         LeanTween.moveX(nextButton.gameObject, buttonEndPos.position.x, 0.75f * k_timeSwitch).setEaseInOutBack();
         yield return new WaitForSeconds(0.35f * k_timeSwitch);
-        process2 = false;
+        innerProcess = false;
     }
 
     IEnumerator SwitchTimer(State state)
@@ -234,7 +234,7 @@ public class ShopUIAnimation : UIAnimationBase
 
         LeanTween.moveY(buttonClose.gameObject, buttonCloseStartPos.position.y, dropTime * k_time).setEase(LeanTweenType.easeOutBack);
 
-        while (process2)
+        while (innerProcess)
             yield return null;
 
         yield return new WaitForSeconds(dropTime);
@@ -248,7 +248,7 @@ public class ShopUIAnimation : UIAnimationBase
 
     IEnumerator ScaleCards(Transform cardsRoot, Vector3 scale, LeanTweenType func, float delay, bool alpha = false)
     {
-        process2 = true;
+        innerProcess = true;
         yield return new WaitForSeconds(delay);
         float pauseTime = 0.05f * k_time;
 
@@ -262,7 +262,7 @@ public class ShopUIAnimation : UIAnimationBase
             LeanTween.scale(cardsRoot.GetChild(i).gameObject, scale, 0.75f * k_time).setEase(func);
             yield return new WaitForSeconds(pauseTime);
         }
-        process2 = false;
+        innerProcess = false;
     }
 
     public void HideUIShop(System.Action onComplete)
@@ -297,7 +297,7 @@ public class ShopUIAnimation : UIAnimationBase
 
         LeanTween.moveY(buttonClose.gameObject, buttonCloseStartPos.position.y + 1, dropTime * k_time).setEase(LeanTweenType.easeOutBack);
 
-        while (process2)
+        while (innerProcess)
             yield return null;
 
         UI_Overlay.Instance.HideOverlay(0.5f, 0);
