@@ -29,7 +29,7 @@ public class MoveUIAnimation : UIAnimationBase
         StartCoroutine(Turning(true, showTime, onComplete, showFunc));
     }
 
-    IEnumerator Turning(bool show, float time, System.Action onComplete, EasingFunction.Ease f)
+    IEnumerator Turning(bool show, float time, System.Action onComplete, EasingFunction.Ease ease)
     {
         process = true;
 
@@ -40,21 +40,21 @@ public class MoveUIAnimation : UIAnimationBase
         }
 
         // determinate start and end
-        Vector3 s = (show) ? end : start;
-        Vector3 e = (show) ? start : end;
+        Vector3 from = (show) ? end : start;
+        Vector3 to = (show) ? start : end;
 
         if (time > 0)
         {
             float t = 0;
             while (t <= 1.0f)
             {
-                panel.localPosition = EasingTools.EaseVector(s, e, t, (show) ? showFunc : hideFunc);
+                panel.localPosition = EasingTools.EaseVector(from, to, t, (show) ? showFunc : hideFunc);
                 yield return null;
                 t += Time.deltaTime / time;
             }
         }
 
-        panel.localPosition = e;
+        panel.localPosition = to;
 
         // deactive block panel
         if (blockPanel != null)
