@@ -23,7 +23,7 @@ public class ScaleUIAnimation : UIAnimationBase
         StartCoroutine(Turning(true, showTime, onComplete, showFunc));
     }
 
-    IEnumerator Turning(bool show, float time, System.Action onComplete, EasingFunction.Ease f)
+    IEnumerator Turning(bool show, float time, System.Action onComplete, EasingFunction.Ease ease)
     {
         process = true;
 
@@ -42,9 +42,7 @@ public class ScaleUIAnimation : UIAnimationBase
             float t = 0;
             while (t <= 1.0f)
             {
-                var a = EasingFunction.GetEasingFunction(f)(start, end, t);
-
-                panel.localScale = Vector3.one * a;
+                panel.localScale = Vector3.one * EasingFunction.GetEasingFunction(ease)(start, end, t);
                 yield return null;
                 t += Time.deltaTime / time;
             }
