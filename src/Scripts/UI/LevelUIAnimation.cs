@@ -52,14 +52,14 @@ public class LevelUIAnimation : UIAnimationBase
         process = true;
         blockPanel.SetActive(true);
 
-        float animSpeed = show ? showTime : hideTime;
-        Animate(specialButton, specialButtonStartPos, specialButtonEndPos, animSpeed, show, LeanTweenType.easeInOutBack);
-        Animate(reverseButton, reverseButtonStartPos, reverseButtonEndPos, animSpeed, show, LeanTweenType.easeInOutBack);
-        Animate(pauseButton, pauseButtonStartPos, pauseButtonEndPos, animSpeed, show, LeanTweenType.easeInOutBack);
-        Animate(coinsPanel, coinsPanelStartPos, coinsPanelEndPos, animSpeed, show, LeanTweenType.easeInOutQuint);
-        Animate(fireflyButton, fireflyButtonStartPos, fireflyButtonEndPos, animSpeed, show, LeanTweenType.easeInOutBack);
+        float animTime = show ? showTime : hideTime;
+        Animate(specialButton, specialButtonStartPos, specialButtonEndPos, animTime, show, LeanTweenType.easeInOutBack);
+        Animate(reverseButton, reverseButtonStartPos, reverseButtonEndPos, animTime, show, LeanTweenType.easeInOutBack);
+        Animate(pauseButton, pauseButtonStartPos, pauseButtonEndPos, animTime, show, LeanTweenType.easeInOutBack);
+        Animate(coinsPanel, coinsPanelStartPos, coinsPanelEndPos, animTime, show, LeanTweenType.easeInOutQuint);
+        Animate(fireflyButton, fireflyButtonStartPos, fireflyButtonEndPos, animTime, show, LeanTweenType.easeInOutBack);
 
-        yield return new WaitForSeconds(animSpeed);
+        yield return new WaitForSeconds(animTime);
         process = false;
         yield return null;
         blockPanel.SetActive(false);
@@ -69,11 +69,11 @@ public class LevelUIAnimation : UIAnimationBase
         }
     }
 
-    void Animate(Transform obj, Transform startT, Transform endT, float time, bool show, LeanTweenType easeType)
+    void Animate(Transform element, Transform startT, Transform endT, float time, bool show, LeanTweenType easeType)
     {
         Transform target = show ? startT : endT;
 
-        LeanTween.move(obj.gameObject, target, time).setEase(easeType);
+        LeanTween.move(element.gameObject, target, time).setEase(easeType);
     }
 
 	public void HideLevelUI(System.Action onComplete = null)
