@@ -17,23 +17,23 @@ public class UIContainerPosition : MonoBehaviour
 
     protected void CorrectPosition()
     {
-        Rect center = CalcRectOf(transform);
+        Rect bounds = CalcRectOf(transform);
 
-        MoveChilds(transform, centerPosition - center.center);
+        MoveChilds(transform, centerPosition - bounds.center);
     }
 
     /// <summary>
     /// вычисляем области всех объектов container'a
     /// </summary>
-    protected Rect CalcRectOf(Transform obj)
+    protected Rect CalcRectOf(Transform container)
     {
-        if (obj.childCount > 0)
+        if (container.childCount > 0)
         {
-            Rect rect = GetRectTransform(obj.GetChild(0));
+            Rect rect = GetRectTransform(container.GetChild(0));
 
-            for (int i = 1; i < obj.childCount; ++i)
+            for (int i = 1; i < container.childCount; ++i)
             {
-                rect = AddRectTransform(obj.GetChild(i), rect);
+                rect = AddRectTransform(container.GetChild(i), rect);
             }
 
             return rect;
@@ -45,11 +45,11 @@ public class UIContainerPosition : MonoBehaviour
     /// <summary>
     /// двигаем всех детей container'а на значения delta
     /// </summary>
-    protected void MoveChilds(Transform obj, Vector2 delta)
+    protected void MoveChilds(Transform container, Vector2 delta)
     {
         Vector3 movePosition = new Vector3(delta.x, delta.y, 0);
 
-        foreach (Transform child in obj)
+        foreach (Transform child in container)
         {
             if (child)
             {
@@ -66,11 +66,11 @@ public class UIContainerPosition : MonoBehaviour
     /// <summary>
     /// возвращает область RectTransform со смещением на его локальную позицию
     /// </summary>
-    protected Rect GetRectTransform(Transform obj)
+    protected Rect GetRectTransform(Transform element)
     {
-        if (obj)
+        if (element)
         {
-            RectTransform rectTransform = obj.GetComponent<RectTransform>();
+            RectTransform rectTransform = element.GetComponent<RectTransform>();
             
             if (rectTransform)
             {
@@ -86,9 +86,9 @@ public class UIContainerPosition : MonoBehaviour
     /// <summary>
     /// возвращает объединение объектов RectTransform
     /// </summary>
-    protected Rect AddRectTransform(Transform obj, Rect rect)
+    protected Rect AddRectTransform(Transform element, Rect rect)
     {
-        return UnionRects(rect, GetRectTransform(obj));
+        return UnionRects(rect, GetRectTransform(element));
     }
 
     /// <summary>
