@@ -28,7 +28,7 @@ public class UI_MenuButton : MonoBehaviour
 	{
 		MapInfo info = StageManager.GetInstance().GetCurrentMapInfo();
 		Debug.Log("Get map info :"+info.rootIndex + " "+info.trueIndex);
-		LevelSaveManager.LevelData saveData = LevelSaveManager.GetLevelData(1, 0);
+		LevelSaveManager.LevelData firstLevelData = LevelSaveManager.GetLevelData(1, 0);
 
 		if (info.rootIndex > 0)
 		{
@@ -36,7 +36,7 @@ public class UI_MenuButton : MonoBehaviour
 		}
 		else
 		{
-			LevelSaveManager.LevelData nextData = LevelSaveManager.GetLevelData(info.trueIndex, info.rootIndex);
+			LevelSaveManager.LevelData currentData = LevelSaveManager.GetLevelData(info.trueIndex, info.rootIndex);
 			if (StageManager.GetInstance().IsLevelCompleted())
 			{
 				MapInfo nextInfo = MapList.instance.GetMapInfoByIndex(info.trueIndex + 1, info.rootIndex);
@@ -59,7 +59,7 @@ public class UI_MenuButton : MonoBehaviour
 			}
 			else
 			{
-				if (saveData.state == LevelSaveManager.LevelState.AVAILABLE)
+				if (firstLevelData.state == LevelSaveManager.LevelState.AVAILABLE)
 				{
 					LoadingManager.Instance.LoadLevel("MainMenu");
 				}
