@@ -74,7 +74,7 @@ public class UI_TimePanel : MonoBehaviour
     {
         _fullTime = fullTime;
         timer = fullTime;
-        float oldUpdated = fullTime;
+        float lastShownTime = fullTime;
         timeText.text = GetFormatTime(timer);
 
         while (timer >= 0 && !fail)
@@ -86,10 +86,10 @@ public class UI_TimePanel : MonoBehaviour
 
             timer -= Time.deltaTime;
 
-            if (oldUpdated - timer >= 1)
+            if (lastShownTime - timer >= 1)
             {
                 timeText.text = GetFormatTime(Mathf.RoundToInt(timer));
-                oldUpdated = Mathf.RoundToInt(timer);
+                lastShownTime = Mathf.RoundToInt(timer);
             }
 
             yield return null;
