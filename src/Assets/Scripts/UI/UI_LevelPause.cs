@@ -10,8 +10,7 @@ public class UI_LevelPause : MonoBehaviour
     void OnEnable()
     {
 		MapInfo info =  StageManager.GetInstance().GetCurrentMapInfo();
-		string text = info.rootIndex ==0?info.trueIndex.ToString() : info.rootIndex.ToString()+"."+info.trueIndex.ToString();
-		levelText.text = text;
+		levelText.text = info.rootIndex ==0?info.trueIndex.ToString() : info.rootIndex.ToString()+"."+info.trueIndex.ToString();
         Debug.Log("ShowPause");
     }
 
