@@ -9,9 +9,9 @@ public class CameraResizer : MonoBehaviour {
 	void Update () {
 		Debug.Log((double)Screen.width / (double)Screen.height);
 
-		float yy = minWidth / Screen.width * Screen.height;
-		int y = Mathf.RoundToInt(yy);
+		float height = minWidth / Screen.width * Screen.height;
+		int roundedHeight = Mathf.RoundToInt(height);
 
-		Camera.main.orthographicSize = ((y / pixelsPerUnit) / 2);
+		Camera.main.orthographicSize = ((roundedHeight / pixelsPerUnit) / 2);
 	}
 }
