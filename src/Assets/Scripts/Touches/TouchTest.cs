@@ -25,17 +25,17 @@ public class TouchTest : MonoBehaviour {
         Collider2D selected = results[0];
         int layer = 0;
         foreach (Collider2D item in results) {
-            TouchLayer component = item.GetComponent<TouchLayer>();
-            if (component != null) {
-                if(component.layer > layer) {
+            TouchLayer touchLayer = item.GetComponent<TouchLayer>();
+            if (touchLayer != null) {
+                if(touchLayer.layer > layer) {
                     selected = item;
-                    layer = component.layer;
+                    layer = touchLayer.layer;
                 }
             }
         }
         Debug.Log("Touched " + selected.name + " of " + selected.transform.GetComponentInParent<BaseItem>());
 
-        BaseItem item1 = selected.GetComponentInParent<BaseItem>();
+        BaseItem touchedItem = selected.GetComponentInParent<BaseItem>();
     }
 
     void LeanTouch_OnFingerUp(LeanFinger finger) {
