@@ -23,11 +23,11 @@ public class UI_FireflyButton : MonoBehaviour
 			GameObject fireflyObj = (GameObject)Instantiate(Resources.Load("Prefabs/Characters/Firefly"));
 			fireflyObj.GetComponent<Firefly>().configurateItem();
 			fireflyObj.GetComponent<Firefly>().Start();
-			GameObject lContainer = GameObject.Find("level_container");
-			if(lContainer != null) {
-				Transform tCharacters = lContainer.transform.Find("characters");
-				if(tCharacters != null) {
-					fireflyObj.transform.SetParent(tCharacters.transform);
+			GameObject levelContainer = GameObject.Find("level_container");
+			if(levelContainer != null) {
+				Transform charactersRoot = levelContainer.transform.Find("characters");
+				if(charactersRoot != null) {
+					fireflyObj.transform.SetParent(charactersRoot.transform);
 				}
 			}
 		}
