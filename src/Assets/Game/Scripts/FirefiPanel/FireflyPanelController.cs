@@ -60,10 +60,10 @@ public class FireflyPanelController : MonoBehaviour {
             }
         });
     }
-    void OnVideoEnd(VideoAdSimulator.State obj)
+    void OnVideoEnd(VideoAdSimulator.State state)
     {
         VideoAdSimulator.Instance.OnVideoEnd -= OnVideoEnd;
-        if (obj == VideoAdSimulator.State.completed)
+        if (state == VideoAdSimulator.State.completed)
         {
             StartCoroutine(BackgroundAppear(false));
             SendFirefly();
