@@ -117,13 +117,13 @@ public class UIMap : MonoBehaviour
         {
             GameObject go = Instantiate(raw.gameObject);
             go.SetActive(true);
-            RectTransform rTgo = go.GetComponent<RectTransform>();
-            rTgo.SetParent(contentForRaws, false);
-            RawImage rrw = rTgo.GetComponent<RawImage>();
+            RectTransform rawRect = go.GetComponent<RectTransform>();
+            rawRect.SetParent(contentForRaws, false);
+            RawImage rawImage = rawRect.GetComponent<RawImage>();
 
-            rTgo.localPosition = new Vector3(i * (Screen.width / canvas.scaleFactor), rTgo.localPosition.y);
+            rawRect.localPosition = new Vector3(i * (Screen.width / canvas.scaleFactor), rawRect.localPosition.y);
             yield return null;
-            rrw.texture = Shot();
+            rawImage.texture = Shot();
             Vector3 newPos = content.localPosition;
             newPos.x -= Screen.width / canvas.scaleFactor;
             content.localPosition = newPos;
@@ -139,7 +139,7 @@ public class UIMap : MonoBehaviour
         content.localPosition = new Vector3(0, content.localPosition.y);
 
         CreateButtonsForMainRoad();
-        CreateButtonsForBrunches();
+        CreateButtonsForBranches();
         MovingInteractable();
 
         LoadingManager.Instance.FinishLoading();
@@ -254,13 +254,13 @@ public class UIMap : MonoBehaviour
             {
                 int trueIndex = i + 1;
                 int rootIndex = mainRoadID;
-                bool v = IsRasterizeMapButton(trueIndex, mainRoadID);
+                bool rasterize = IsRasterizeMapButton(trueIndex, mainRoadID);
                 if (trueIndex == 1 && !gateRasterize)
                 {
-                    v = false;
+                    rasterize = false;
                 }
                 MapButton currBtn = buttons[i];
-                currBtn.Setup(trueIndex, rootIndex, !v);
+                currBtn.Setup(trueIndex, rootIndex, !rasterize);
                 MapList.instance.FillBranchInfo(currBtn.GetMapInfo(), mapInfoRootIndex);
                 int levelDataIndex = LevelSaveManager.GetLevelDataIndex(trueIndex, rootIndex);
                 LevelSaveManager.LevelData data = (levelDataIndex == -1) ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
@@ -311,7 +311,7 @@ public class UIMap : MonoBehaviour
         }
     }
 
-    void CreateButtonsForBrunches()
+    void CreateButtonsForBranches()
     {
         for (int i = 0; i < bonuses.childCount; i++)
         {
@@ -332,12 +332,12 @@ public class UIMap : MonoBehaviour
             var gate = bonuses.GetChild(i).GetComponentInChildren<MapGate>();
             if (gate != null)
             {
-                GameObject gate1 = GameObject.Instantiate(gatePrefab);
-                gate1.transform.SetParent(newBranch.transform, false);
-                gate1.transform.position = gate.transform.position;
-                gate1.transform.localScale = Vector3.one;
-                gate1.SetActive(true);
-                MapGate gate2 = gate1.GetComponent<MapGate>();
+                GameObject newGate = GameObject.Instantiate(gatePrefab);
+                newGate.transform.SetParent(newBranch.transform, false);
+                newGate.transform.position = gate.transform.position;
+                newGate.transform.localScale = Vector3.one;
+                newGate.SetActive(true);
+                MapGate newGateScript = newGate.GetComponent<MapGate>();
                 MapObjectsManager.MapObject gateInfo = MapObjectsManager.GetMapObject(MapObjectsManager.MapObjectType.GATE, mainRoadID);
                 int starsForOpen = gate.StarsForOpen;
                 MapObjectsManager.MapObjectState gateState = MapObjectsManager.MapObjectState.CLOSED;
@@ -345,8 +345,8 @@ public class UIMap : MonoBehaviour
                 {
                     gateState = gateInfo.state;
                 }
-                gate2.Setup(newBranchScript, starsForOpen, gateState, !gate._empty);
-                gate1.GetComponent<Button>().onClick.AddListener(() => PressedGateButton(gate2));
+                newGateScript.Setup(newBranchScript, starsForOpen, gateState, !gate._empty);
+                newGate.GetComponent<Button>().onClick.AddListener(() => PressedGateButton(newGateScript));
                 branchIndex = 1;
             }
 
@@ -373,19 +373,19 @@ public class UIMap : MonoBehaviour
             if (chest != null)
             {
 
-                GameObject chest1 = GameObject.Instantiate(chestPrefab);
-                chest1.transform.SetParent(newBranch.transform, false);
-                chest1.transform.position = chest.transform.position;
-                chest1.transform.localScale = Vector3.one;
-                chest1.SetActive(true);
-                MapChest chest2 = chest1.GetComponent<MapChest>();
+                GameObject newChest = GameObject.Instantiate(chestPrefab);
+                newChest.transform.SetParent(newBranch.transform, false);
+                newChest.transform.position = chest.transform.position;
+                newChest.transform.localScale = Vector3.one;
+                newChest.SetActive(true);
+                MapChest newChestScript = newChest.GetComponent<MapChest>();
                 MapObjectsManager.MapObject chestInfo = MapObjectsManager.GetMapObject(MapObjectsManager.MapObjectType.CHEST, mainRoadID);
                 int coins = chest.Coins;
                 MapObjectsManager.MapObjectState chestState = (chestInfo == null) ? MapObjectsManager.MapObjectState.CLOSED : chestInfo.state;
                 bool chestRasterize = true;
                 chestRasterize = IsRasterizeChest(mainRoadID, buttons);
-                chest2.Setup(newBranchScript, coins, chestState, chestRasterize);
-                chest1.GetComponent<Button>().onClick.AddListener(() => PressedChestButton(chest2));
+                newChestScript.Setup(newBranchScript, coins, chestState, chestRasterize);
+                newChest.GetComponent<Button>().onClick.AddListener(() => PressedChestButton(newChestScript));
 
             }
         }
@@ -430,8 +430,8 @@ public class UIMap : MonoBehaviour
         {
             if (allGates[i].State == MapObjectsManager.MapObjectState.CLOSED)
             {
-                LevelSaveManager.LevelData root = LevelSaveManager.GetLevelData(allGates[i].MainRoot.mainRoadID, 0);
-                if (root.state == LevelSaveManager.LevelState.PASSED || root.state == LevelSaveManager.LevelState.PASSED_TIME)
+                LevelSaveManager.LevelData rootLevel = LevelSaveManager.GetLevelData(allGates[i].MainRoot.mainRoadID, 0);
+                if (rootLevel.state == LevelSaveManager.LevelState.PASSED || rootLevel.state == LevelSaveManager.LevelState.PASSED_TIME)
                 {
                     if (allGates[i].State == MapObjectsManager.MapObjectState.CLOSED)
                     {
@@ -443,9 +443,9 @@ public class UIMap : MonoBehaviour
         }
     }
 
-    void ActivateGate(MapGate gate2)
+    void ActivateGate(MapGate gate)
     {
-        int branchRootMainRoadID = gate2.MainRoot.mainRoadID;
+        int branchRootMainRoadID = gate.MainRoot.mainRoadID;
         MapButton mainRoadButton = GetMapButtonByID(new MapInfo() { trueIndex = branchRootMainRoadID, roadType = MapList.MapRoadType.BRANCH });
         LevelSaveManager.LevelData rootLevel = LevelSaveManager.GetLevelData(branchRootMainRoadID, 0);
         if (rootLevel.state != LevelSaveManager.LevelState.PASSED && rootLevel.state != LevelSaveManager.LevelState.PASSED_TIME)
@@ -456,15 +456,15 @@ public class UIMap : MonoBehaviour
         else
         {
             Debug.Log("Gate opened");
-            gate2.onOpenCompleted += OnGateOpened;
-            gate2.OpenGate();
+            gate.onOpenCompleted += OnGateOpened;
+            gate.OpenGate();
         }
     }
 
-    void OnGateOpened(MapGate gate2)
+    void OnGateOpened(MapGate gate)
     {
-        gate2.onOpenCompleted -= OnGateOpened;
-        MapButton[] buttonsArray = gate2.transform.parent.GetComponentsInChildren<MapButton>();
+        gate.onOpenCompleted -= OnGateOpened;
+        MapButton[] buttonsArray = gate.transform.parent.GetComponentsInChildren<MapButton>();
         int i = 0;
         foreach (var button in buttonsArray)
         {
@@ -479,7 +479,7 @@ public class UIMap : MonoBehaviour
 
         if (buttonsArray.Length == 0)
         {
-            var chest = gate2.transform.parent.GetComponentInChildren<MapChest>();
+            var chest = gate.transform.parent.GetComponentInChildren<MapChest>();
             if (chest != null)
             {
                 chest.SetState(MapObjectsManager.MapObjectState.AVAILABLE);
@@ -489,7 +489,7 @@ public class UIMap : MonoBehaviour
         }
 
 
-        MapObjectsManager.SaveMapObject(gate2.GetMapObject());
+        MapObjectsManager.SaveMapObject(gate.GetMapObject());
 
     }
 
@@ -543,73 +543,73 @@ public class UIMap : MonoBehaviour
         }
     }
 
-    void PressedChestButton(MapChest chest2)
+    void PressedChestButton(MapChest chest)
     {
         Debug.Log("Chest is pressed");
-        if (chest2.State == MapObjectsManager.MapObjectState.ACTIVATED)
+        if (chest.State == MapObjectsManager.MapObjectState.ACTIVATED)
         {
             return;
         }
-        if (chest2.State != MapObjectsManager.MapObjectState.AVAILABLE)
+        if (chest.State != MapObjectsManager.MapObjectState.AVAILABLE)
         {
             ModalWindows.instance.ShowCommonWindow("onClosedChestTap");
             return;
         }
         Debug.Log("Chest activated");
-        ActivateChest(chest2);
+        ActivateChest(chest);
     }
 
-    void PressedGateButton(MapGate gate2)
+    void PressedGateButton(MapGate gate)
     {
-        if (gate2.State == MapObjectsManager.MapObjectState.ACTIVATED)
+        if (gate.State == MapObjectsManager.MapObjectState.ACTIVATED)
         {
             return;
         }
         Debug.Log("Gate is pressed");
-        if (!CheckStarsForOpenGate(gate2))
+        if (!CheckStarsForOpenGate(gate))
         {
             Debug.Log("No enough stars for open");
             ModalWindows.instance.ShowCommonWindow("noCrowns");
             return;
         }
 
-        ActivateGate(gate2);
+        ActivateGate(gate);
     }
 
-    public void PressedMapButton(MapButton mb)
+    public void PressedMapButton(MapButton mapButton)
     {
-        Debug.Log("Pressed MapButton " + mb.GetMapInfo().trueIndex);
+        Debug.Log("Pressed MapButton " + mapButton.GetMapInfo().trueIndex);
         noActionTimer = 0;
         mapTooltips.Hide();
-        LevelSaveManager.LevelData buttonData = LevelSaveManager.GetLevelData(mb.TrueIndex, mb.RootIndex);
+        LevelSaveManager.LevelData buttonData = LevelSaveManager.GetLevelData(mapButton.TrueIndex, mapButton.RootIndex);
         LevelSaveManager.LevelData currentData = LevelSaveManager.GetLevelData(currentLevel.TrueIndex, currentLevel.RootIndex);
         if (buttonData.state == LevelSaveManager.LevelState.CLOSED)
         {
             return;
         }
 
-        targetButton = mb;
-        SetLevelPanelInfoByMapInfo(GetMapInfoByMapButton(mb));
+        targetButton = mapButton;
+        SetLevelPanelInfoByMapInfo(GetMapInfoByMapButton(mapButton));
 
         MapBobController.instance.OnBobReachedTarget += OpenLevelInfoPanel;
-        MapBobController.instance.MoveBobTo(mb.transform.position);
+        MapBobController.instance.MoveBobTo(mapButton.transform.position);
         if (scrolling != null)
         {
             base.StopCoroutine(scrolling);
         }
 
-        scrolling = base.StartCoroutine(ScrollByBobMoving2(mb));
+        scrolling = base.StartCoroutine(ScrollByBobMoving2(mapButton));
     }
 
-    void ActivateChest(MapChest chest2)
+    void ActivateChest(MapChest chest)
     {
-        chest2.OpenChest();
-        MapObjectsManager.SaveMapObject(chest2.GetMapObject());
+        chest.OpenChest();
+        MapObjectsManager.SaveMapObject(chest.GetMapObject());
     }
 
-    bool CheckStarsForOpenGate(MapGate gate2)
+    bool CheckStarsForOpenGate(MapGate gate)
     {
-        return PlayerWallet.Wallet.stars >= gate2.StarsForOpen;
+        return PlayerWallet.Wallet.stars >= gate.StarsForOpen;
     }
 
     void OpenLevelInfoPanel()
@@ -788,13 +788,13 @@ public class UIMap : MonoBehaviour
             return false;
         }
         int levelDataIndex = LevelSaveManager.GetLevelDataIndex(trueIndex, rootIndex);
-        LevelSaveManager.LevelData state = levelDataIndex == -1 ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
+        LevelSaveManager.LevelData levelData = levelDataIndex == -1 ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
 
-        if (state.state == LevelSaveManager.LevelState.CLOSED)
+        if (levelData.state == LevelSaveManager.LevelState.CLOSED)
         {
             levelDataIndex = LevelSaveManager.GetLevelDataIndex(trueIndex - 1, rootIndex);
-            state = levelDataIndex == -1 ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
-            if (state.state == LevelSaveManager.LevelState.PASSED || state.state == LevelSaveManager.LevelState.PASSED_TIME)
+            levelData = levelDataIndex == -1 ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
+            if (levelData.state == LevelSaveManager.LevelState.PASSED || levelData.state == LevelSaveManager.LevelState.PASSED_TIME)
             {
                 return false;
             }
@@ -818,15 +818,15 @@ public class UIMap : MonoBehaviour
         }
 
         int levelDataIndex = LevelSaveManager.GetLevelDataIndex(branchIndex, 0);
-        LevelSaveManager.LevelData state = (levelDataIndex == -1) ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
+        LevelSaveManager.LevelData levelData = (levelDataIndex == -1) ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
         
-        if (state.state == LevelSaveManager.LevelState.PASSED || state.state == LevelSaveManager.LevelState.PASSED_TIME)
+        if (levelData.state == LevelSaveManager.LevelState.PASSED || levelData.state == LevelSaveManager.LevelState.PASSED_TIME)
         {
             return false;
         }
         return true;
     }
-    bool IsRasterizeChest(int branchIndex, MapButton[] bb)
+    bool IsRasterizeChest(int branchIndex, MapButton[] buttons)
     {
         MapObjectsManager.MapObject chest = MapObjectsManager.GetMapObject(MapObjectsManager.MapObjectType.CHEST, branchIndex);
         MapObjectsManager.MapObjectState state = (chest == null) ? MapObjectsManager.MapObjectState.CLOSED : chest.state;
@@ -835,7 +835,7 @@ public class UIMap : MonoBehaviour
             return true;
         }
 
-        for (int i = 0; i < bb.Length; i++)
+        for (int i = 0; i < buttons.Length; i++)
         {
             int levelDataIndex = LevelSaveManager.GetLevelDataIndex(i + 1, branchIndex);
             LevelSaveManager.LevelData data = (levelDataIndex == -1) ? new LevelSaveManager.LevelData() : LevelSaveManager.levelsData[levelDataIndex];
