@@ -68,7 +68,7 @@ public class UIDressingRoom : MonoBehaviour {
 
     public bool showPanelOnSuitClick = false;
 
-    Vector3 fonRightInitPos;    // position in slot machine
+    Vector3 rightBackgroundInitPos;    // position in slot machine
     Vector3 closeButtonInitPos;
     Vector3 unlockButtonInitPos;
     Vector3 nextButtonInitPos;
@@ -156,7 +156,7 @@ public class UIDressingRoom : MonoBehaviour {
 
     void SetupInitedPoses()
     {
-        fonRightInitPos = rightBackground.position;
+        rightBackgroundInitPos = rightBackground.position;
         closeButtonInitPos = closeButton.position;
         unlockButtonInitPos = unlockButton.position;
         nextButtonInitPos = nextButton.position;
@@ -167,7 +167,7 @@ public class UIDressingRoom : MonoBehaviour {
     void SetAllToInitedPos()
     {
         EasingAnimator.Instance.ScaleElementUI(nextButton, Vector3.zero, Vector3.zero, 0f, EasingFunction.Ease.Linear);
-        rightBackground.position = fonRightInitPos;
+        rightBackground.position = rightBackgroundInitPos;
         closeButton.position = closeButtonInitPos;
         nextButton.position = nextButtonInitPos;
         unlockButton.position = unlockButtonInitPos;
@@ -237,18 +237,18 @@ public class UIDressingRoom : MonoBehaviour {
         }
     }
 
-    public void PressedCard(BobSuit suitID, bool bought)
+    public void PressedCard(BobSuit suit, bool bought)
     {
         if (bought == false)
         {
             if(showPanelOnSuitClick)
-                ShowSuitBuyPanel(BobSuitsManager.Instance.GetSuitByEnum(suitID.suitName));
+                ShowSuitBuyPanel(BobSuitsManager.Instance.GetSuitByEnum(suit.suitName));
             else
-                BuyButtonCard(suitID);
+                BuyButtonCard(suit);
             return;
         }
 
-        SuitMarket suitMarket = BobSuitsManager.Instance.GetSuitByEnum(suitID.suitName);
+        SuitMarket suitMarket = BobSuitsManager.Instance.GetSuitByEnum(suit.suitName);
         Debug.Log("pressed card on suit " + suitMarket.suit.name);
         if (BobSuitsManager.Instance.GetCurrentSuit() == suitMarket.suit)
             return;
