@@ -47,17 +47,17 @@ public class MapButton : MonoBehaviour {
         _hasStar = currentMapInfo.hasStar;
         _hasChest = currentMapInfo.hasChest;
 
-        int data = LevelSaveManager.GetLevelDataIndex(_trueIndex, _rootIndex, false);
-        if (data != -1) {
-            LevelSaveManager.LevelData levelData = LevelSaveManager.levelsData[data];
+        int levelDataIndex = LevelSaveManager.GetLevelDataIndex(_trueIndex, _rootIndex, false);
+        if (levelDataIndex != -1) {
+            LevelSaveManager.LevelData levelData = LevelSaveManager.levelsData[levelDataIndex];
             state = levelData.state;
         }
  
         if (empty) {
             SetEmptyButton();
         } else {
-            if (data != -1) {
-                LevelSaveManager.LevelData levelData = LevelSaveManager.levelsData[data];
+            if (levelDataIndex != -1) {
+                LevelSaveManager.LevelData levelData = LevelSaveManager.levelsData[levelDataIndex];
                 if (levelData.gotStar) {
                     transform.Find("elements/starBase").GetComponent<Image>().sprite = mapSprites.star;
                 }
@@ -167,13 +167,13 @@ public class MapButton : MonoBehaviour {
         float s = 0f;
         float e = 1f;
         float time = .75f;
-        bool flag = false;
+        bool broughtToFront = false;
         float value;
         for(float t = 0f; t <= 1f; t += Time.deltaTime/time) {
             value = EasingFunction.EaseOutBack(s, e, t);
             elements.localScale = Vector3.one * value;
-            if (!flag && t > .25f) {
-                flag = true;
+            if (!broughtToFront && t > .25f) {
+                broughtToFront = true;
                 elements.SetAsLastSibling();
             }
                 
