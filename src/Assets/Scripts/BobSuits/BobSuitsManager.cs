@@ -69,10 +69,10 @@ public class BobSuitsManager : MonoBehaviour {
 	}
 
 	public void FillSuitsList(){
-		BobSuit[] loadMore = Resources.LoadAll<BobSuit>("Suits/suitsData");
+		BobSuit[] loadedSuits = Resources.LoadAll<BobSuit>("Suits/suitsData");
         suitsList = new List<SuitMarket>();
-		foreach(var ch in loadMore){
-			suitsList.Add(new SuitMarket {suit = ch});
+		foreach(var bobSuit in loadedSuits){
+			suitsList.Add(new SuitMarket {suit = bobSuit});
 		}
 	}
 
