@@ -153,14 +153,14 @@ public class UISlotMachine : MonoBehaviour
 
 	void SetRandomSkin()
 	{
-		SuitMarket tmpSuit = GetRandomSuit();
-		UpdateHeader(tmpSuit.suit.suitName);
+		SuitMarket randomSuit = GetRandomSuit();
+		UpdateHeader(randomSuit.suit.suitName);
 
-		Debug.Log(tmpSuit.suit.suitName);
-		_bobAnimation.GetComponent<BobSuitsControllerUI>().SetupSuit(tmpSuit.suit, true);
-		GetComponent<UIDressingRoom>().GoToSuitPage(tmpSuit.suit.suitName);
-		BobSuitsManager.Instance.AddPlayerSuit(tmpSuit.suit);
-		BobSuitsManager.Instance.SetCurrentSuit(tmpSuit.suit);
+		Debug.Log(randomSuit.suit.suitName);
+		_bobAnimation.GetComponent<BobSuitsControllerUI>().SetupSuit(randomSuit.suit, true);
+		GetComponent<UIDressingRoom>().GoToSuitPage(randomSuit.suit.suitName);
+		BobSuitsManager.Instance.AddPlayerSuit(randomSuit.suit);
+		BobSuitsManager.Instance.SetCurrentSuit(randomSuit.suit);
 		PlayerWallet.IncUnlockSuitsStep();
 		GetComponent<UIDressingRoom>().UpdateUnlockRandomButton();
 	}
