@@ -57,8 +57,8 @@ public static class LevelSaveManager {
 
         levelsData = new List<LevelData>();
         Debug.Log("load: " + _levelsStr);
-        var _laodedLevel = JsonUtility.FromJson<LevelDataStored>(_levelsStr);
-        levelsData.AddRange(_laodedLevel.levelsData);
+        var _loadedLevels = JsonUtility.FromJson<LevelDataStored>(_levelsStr);
+        levelsData.AddRange(_loadedLevels.levelsData);
         Debug.Log(levelsData.Count);
 
         return levelsData;
@@ -83,44 +83,44 @@ public static class LevelSaveManager {
         var rootIdx = mapInfo.rootIndex;
         int _idx = GetLevelDataIndex(mapInfo.trueIndex, rootIdx, true);
 
-        var has = levelsData[_idx];
+        var levelData = levelsData[_idx];
         if (state == LevelState.PASSED) {
             var coins = new List<ItemCoin.CoinColor>();
             coins.AddRange(StageManager.GetInstance().alreadyFoundCoins);
             coins.AddRange(StageManager.GetInstance().foundCoins);
-            if (has.foundCoins == null || coins.Count > has.foundCoins.Length) {
-                has.foundCoins = coins.ToArray();
+            if (levelData.foundCoins == null || coins.Count > levelData.foundCoins.Length) {
+                levelData.foundCoins = coins.ToArray();
             }
-            if (!has.foundChest) has.foundChest = StageManager.GetInstance().foundChest;
+            if (!levelData.foundChest) levelData.foundChest = StageManager.GetInstance().foundChest;
         }
 
         if (state == LevelState.PASSED_TIME) {
             var mode = StageManager.GetInstance().GetCurrentMode();
             float passedTime = StageManager.GetInstance().GetPassedTime();
 
-            if (has.gotStar) {
-                if (passedTime < has.timeRecord) {
-                    Debug.Log("New record! Old time: " + has.timeRecord + " new time: " + passedTime);
-                    has.timeRecord = Mathf.RoundToInt(passedTime);
+            if (levelData.gotStar) {
+                if (passedTime < levelData.timeRecord) {
+                    Debug.Log("New record! Old time: " + levelData.timeRecord + " new time: " + passedTime);
+                    levelData.timeRecord = Mathf.RoundToInt(passedTime);
                 }
             }
             else {
-                has.timeRecord = Mathf.RoundToInt(passedTime);
+                levelData.timeRecord = Mathf.RoundToInt(passedTime);
             }
 
-            has.gotStar = true;
+            levelData.gotStar = true;
         }
 
-        if (has.state == LevelState.PASSED_TIME) { //если ранее пройден по таймеру
+        if (levelData.state == LevelState.PASSED_TIME) { //если ранее пройден по таймеру
             state = LevelState.PASSED_TIME; //оставляем такой статус
         }
 
         if (state != LevelState.CLOSED) {
-            has.state = state;
+            levelData.state = state;
         }
 
 
-        levelsData[_idx] = has;
+        levelsData[_idx] = levelData;
         Debug.Log("levelsData count = " + levelsData.Count);
         SaveLevels();
     }
