@@ -171,21 +171,21 @@ public class UIRoulette : MonoBehaviour
     void ApplyPrize(int id)
     {
         int coins = 0;
-        int tools = 0;
+        int hearts = 0;
 
         switch (id)
         {
-            case 1: coins = 200; tools = 3; break;
+            case 1: coins = 200; hearts = 3; break;
             case 2: coins = 200; break;
-            case 3: tools = 1; break;
+            case 3: hearts = 1; break;
             case 4: coins = 50; break;
-            case 5: tools = 2; break;
+            case 5: hearts = 2; break;
             case 6: coins = 100; break;
-            case 7: tools = 3; break;
+            case 7: hearts = 3; break;
             case 8: coins = 150; break;
         }
 
-        ModalWindows.instance.ShowRouletteWindow(coins, tools);
+        ModalWindows.instance.ShowRouletteWindow(coins, hearts);
     }
 
     void ShowSpinButton(bool turn)
