@@ -119,20 +119,20 @@ public class ConstsSO : ScriptableObject
         List<string> keys = new List<string>();
         keys.AddRange(RemoteSettings.GetKeys());
 
-        System.Reflection.MemberInfo[] mem = this.GetType().GetMembers();
+        System.Reflection.MemberInfo[] members = this.GetType().GetMembers();
 
         string prefix = "gp_";
 
-        foreach (var q in mem)
+        foreach (var member in members)
         {
-            string key = prefix + q.Name;
+            string key = prefix + member.Name;
             if (keys.Contains(key))
             {
-                var castVal = this.GetType().GetField(q.Name).GetValue(this);
+                var castVal = this.GetType().GetField(member.Name).GetValue(this);
 
                 object val = GetVal<object>(key, castVal);
 
-                this.GetType().GetField(q.Name).SetValue(this, Convert.ChangeType(val, val.GetType()));
+                this.GetType().GetField(member.Name).SetValue(this, Convert.ChangeType(val, val.GetType()));
             }
         }
 
