@@ -44,7 +44,7 @@ public class SuitsRarityData : MonoBehaviour {
     }
 
     protected int GetPageIndexBySuitIndex(int suitIndex){
-        return Mathf.FloorToInt((float)(suitIndex / countOnPage));
+        return Mathf.FloorToInt(suitIndex / countOnPage);
     }
 
     protected PageData CreateEmptyPageData(){

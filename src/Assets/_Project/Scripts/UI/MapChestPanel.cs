@@ -135,12 +135,12 @@ public class MapChestPanel : MonoBehaviour
 
     protected int GetSimpleRewardValue()
     {
-        return (int)ConstsSO.GetMapChestRewardValue(rewardCoins);
+        return ConstsSO.GetMapChestRewardValue(rewardCoins);
     }
 
     protected int GetAdsRewardValue()
     {
-        return (int)ConstsSO.GetMapChestAdsRewardValue(rewardCoins);
+        return ConstsSO.GetMapChestAdsRewardValue(rewardCoins);
     }
 
     private void RewardButton(Transform button)
