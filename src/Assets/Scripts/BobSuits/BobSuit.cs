@@ -29,8 +29,7 @@ public class BobSuit : ScriptableObject, ISkeletonComponent, IHasSkeletonDataAss
     {
         get
         {
-            SkeletonData rd = skeletonDataAsset.GetSkeletonData(false);
-            skeleton = new Skeleton(rd);
+            skeleton = new Skeleton(skeletonDataAsset.GetSkeletonData(false));
             return skeleton;
         }
     }

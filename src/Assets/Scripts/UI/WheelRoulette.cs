@@ -34,12 +34,11 @@ public class WheelRoulette : MonoBehaviour
     {
         targetSector = Mathf.Clamp(targetSector, 1, 8);
 
-        int num = spinNum;
         int count = 8;
         float delta = (360f / count);
 
         float startAngle = wheel.localEulerAngles.z;
-        float endAngle = targetSector * delta + 360 * num + delta / 2;
+        float endAngle = targetSector * delta + 360 * spinNum + delta / 2;
 
         float t = 0;
         while (t <= 1)

@@ -38,8 +38,7 @@ public static class PlayerWallet {
         var walletJsonStr = PlayerPrefs.GetString("PlayerWallet");
         if (string.IsNullOrEmpty(walletJsonStr)) { return; }
 
-        var _obj = JsonUtility.FromJson<WalletStorage>(walletJsonStr);
-        _wallet = _obj;
+        _wallet = JsonUtility.FromJson<WalletStorage>(walletJsonStr);
     }
 
     public static void SetCoins(int coins) {
