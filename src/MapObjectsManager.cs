@@ -79,11 +79,11 @@ public static class MapObjectsManager
 
     public static MapObject GetMapObject(MapObjectType mapObjectType, int rootLevelId)
     {
-        foreach (MapObject go in mapObjectsList)
+        foreach (MapObject mapObject in mapObjectsList)
         {
-            if (mapObjectType == go.mapObjectType && rootLevelId == go.rootLevelID)
+            if (mapObjectType == mapObject.mapObjectType && rootLevelId == mapObject.rootLevelID)
             {
-                return go;
+                return mapObject;
             }
         }
 
@@ -95,10 +95,10 @@ public static class MapObjectsManager
     private static int GetMapObjectID(MapObjectType mapObjectType, int rootLevelId)
     {
         int i = -1;
-        foreach (MapObject go in mapObjectsList)
+        foreach (MapObject mapObject in mapObjectsList)
         {
             i++;
-            if (mapObjectType == go.mapObjectType && rootLevelId == go.rootLevelID)
+            if (mapObjectType == mapObject.mapObjectType && rootLevelId == mapObject.rootLevelID)
             {
                 return i;
             }

@@ -105,9 +105,9 @@ public class VideoPrize : MonoBehaviour
         VideoAdSimulator.Instance.OnVideoEnd -= OnVideoEnd;
         Debug.Log("VideoPrize OnVideoEnd state:" + state);
         if (state != VideoAdSimulator.State.completed) { UpdateByState(); return; }
-        MapVideoPrizePanel panelMC = (Instantiate(Resources.Load("UI/MapVideoPrizePanel/MapVideoPrizePanel")) as GameObject).GetComponent<MapVideoPrizePanel>();
-        panelMC.Setup(coins, image, 0.5f);
-        panelMC.OnClosePanel += OnClosePanel;
+        MapVideoPrizePanel prizePanel = (Instantiate(Resources.Load("UI/MapVideoPrizePanel/MapVideoPrizePanel")) as GameObject).GetComponent<MapVideoPrizePanel>();
+        prizePanel.Setup(coins, image, 0.5f);
+        prizePanel.OnClosePanel += OnClosePanel;
     }
 
     private void OnClosePanel(MapVideoPrizePanel panel)

@@ -98,11 +98,11 @@ public class FlyingCoins2 : MonoBehaviour
         int add = Mathf.Clamp(rewardCoins - part * parts, 0, int.MaxValue);
         for(int i = 0; i < parts; i++)
         {
-            int q = i < parts-1 ? part : part+add;
+            int amount = i < parts-1 ? part : part+add;
             if(rewardType == Type.coins)
-                PlayerWallet.AddCoins(q);
+                PlayerWallet.AddCoins(amount);
             if (rewardType == Type.hearts)
-                PlayerWallet.AddHearts(q);
+                PlayerWallet.AddHearts(amount);
             yield return new WaitForSeconds(pause);
         }
     }
