@@ -79,18 +79,18 @@ public class MapList : MonoBehaviour
 
     public void SetTheLatestLevel(MapInfo mapInfo)
     {
-        MapInfoSave tmpMapinfoSave = new MapInfoSave();
-        tmpMapinfoSave.roadType = mapInfo.roadType;
-        tmpMapinfoSave.rootIndex = mapInfo.rootIndex;
-        tmpMapinfoSave.trueIndex = mapInfo.trueIndex;
-        PlayerPrefsSerializer.Save("theLatestLevel", tmpMapinfoSave);
+        MapInfoSave latestLevelSave = new MapInfoSave();
+        latestLevelSave.roadType = mapInfo.roadType;
+        latestLevelSave.rootIndex = mapInfo.rootIndex;
+        latestLevelSave.trueIndex = mapInfo.trueIndex;
+        PlayerPrefsSerializer.Save("theLatestLevel", latestLevelSave);
     }
 
     public MapInfo GetTheLatestLevel()
     {
-        MapInfoSave tmpMapinfoSave = PlayerPrefsSerializer.Load<MapInfoSave>("theLatestLevel");
-        Debug.Log("root: "+tmpMapinfoSave.rootIndex+" index: "+tmpMapinfoSave.trueIndex+" "+tmpMapinfoSave.roadType);
-        MapInfo mapInfo = GetMapInfoByIndex(tmpMapinfoSave.trueIndex, tmpMapinfoSave.rootIndex);
+        MapInfoSave latestLevelSave = PlayerPrefsSerializer.Load<MapInfoSave>("theLatestLevel");
+        Debug.Log("root: "+latestLevelSave.rootIndex+" index: "+latestLevelSave.trueIndex+" "+latestLevelSave.roadType);
+        MapInfo mapInfo = GetMapInfoByIndex(latestLevelSave.trueIndex, latestLevelSave.rootIndex);
         Debug.Log("root: " + mapInfo.rootIndex + " index: " + mapInfo.trueIndex + " " + mapInfo.roadType);
         return mapInfo;
     }

@@ -60,8 +60,8 @@ public class BobSuitsManager : MonoBehaviour {
         return suitsList.FindIndex(x => x.suit.suitName == suit.suitName);
     }
 	
-	public SuitMarket GetSuitByEnum(BobSuits s){
-		int index = suitsList.FindIndex(x => x.suit.suitName == s);
+	public SuitMarket GetSuitByEnum(BobSuits suitName){
+		int index = suitsList.FindIndex(x => x.suit.suitName == suitName);
 		if (index > -1) {
 			return suitsList [index];
 		}
