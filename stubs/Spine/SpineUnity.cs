@@ -202,8 +202,3 @@ namespace Spine.Unity
     }
 }
 
-namespace Spine.Unity.Examples
-{
-    // Imported by ItemBox.cs; nothing in it is used.
-    internal static class _Namespace { }
-}
