@@ -43,7 +43,7 @@ public class StarsPlate : MonoBehaviour, IPointerDownHandler
 
     public void OnPointerDown(PointerEventData pointerEventData)
     {
-        LeanTween.dispatchEvent(1, "titleEarnCrowns");
+        LeanTween.dispatchEvent(GameEvent.SHOW_INFO_POPUP, "titleEarnCrowns");
     }
 
     public void PlusButton()
